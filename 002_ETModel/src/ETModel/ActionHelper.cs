@@ -1,0 +1,191 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using Lunity;
+
+namespace ETModel
+{
+    /// <summary>
+    /// Extension helpers that attach a plain System.Action to Unity UI events and scene callbacks.
+    /// </summary>
+    [LuaCallCS]
+    public static class ActionHelper
+    {
+        /// <summary>
+        /// 添加监听
+        /// </summary>
+        /// <param name="buttonClickedEvent"></param>
+        /// <param name="action"></param>
+        public static void Add(this Button.ButtonClickedEvent buttonClickedEvent, System.Action action)
+        {
+            // The listener added is a new wrapper delegate around the action, not the action
+            // itself.
+            buttonClickedEvent.AddListener(delegate ()
+            {
+                action.Invoke();
+            });
+        }
+
+        /// <summary>
+        /// 移除监听
+        /// </summary>
+        /// <param name="buttonClickedEvent"></param>
+        /// <param name="action"></param>
+        public static void Remove(this Button.ButtonClickedEvent buttonClickedEvent, System.Action action)
+        {
+            buttonClickedEvent.RemoveListener(delegate ()
+            {
+                action.Invoke();
+            });
+        }
+
+        /// <summary>
+        /// 添加监听
+        /// </summary>
+        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="action"></param>
+        public static void Add(this InputField.SubmitEvent inputFieldValueChangedEvent, System.Action<string> action)
+        {
+            // The handler receives the field's text when the event fires.
+            inputFieldValueChangedEvent.AddListener(delegate (string value)
+            {
+                action.Invoke(value);
+            });
+        }
+
+        /// <summary>
+        /// 移除监听
+        /// </summary>
+        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="action"></param>
+        public static void Remove(this InputField.SubmitEvent inputFieldValueChangedEvent, System.Action<string> action)
+        {
+            inputFieldValueChangedEvent.RemoveListener(delegate (string value)
+            {
+                action.Invoke(value);
+            });
+        }
+
+        /// <summary>
+        /// 添加监听
+        /// </summary>
+        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="action"></param>
+        public static void Add(this Toggle.ToggleEvent buttonClickedEvent, System.Action<bool> action)
+        {
+            // The handler receives the toggle's new on or off state.
+            buttonClickedEvent.AddListener(delegate (bool b)
+            {
+                action.Invoke(b);
+            });
+        }
+
+        /// <summary>
+        /// 移除监听
+        /// </summary>
+        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="action"></param>
+        public static void Remove(this Toggle.ToggleEvent buttonClickedEvent, System.Action<bool> action)
+        {
+            buttonClickedEvent.RemoveListener(delegate (bool b)
+            {
+                action.Invoke(b);
+            });
+        }
+
+        /// <summary>
+        /// 添加监听
+        /// </summary>
+        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="action"></param>
+        public static void Add(this InputField.OnChangeEvent buttonClickedEvent, System.Action<string> action)
+        {
+            // The handler receives the field's text after each change.
+            buttonClickedEvent.AddListener(delegate (string arg)
+            {
+                action.Invoke(arg);
+            });
+        }
+
+        /// <summary>
+        /// 添加监听
+        /// </summary>
+        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="action"></param>
+        public static void Add(this Dropdown.DropdownEvent dropDownEvent, System.Action<int> action)
+        {
+            // The handler receives the index of the selected option.
+            dropDownEvent.AddListener(delegate (int arg)
+            {
+                action.Invoke(arg);
+            });
+        }
+
+        /// <summary>
+        /// 移除监听
+        /// </summary>
+        /// <param name="dropDownEvent"></param>
+        /// <param name="action"></param>
+        public static void Remove(this Dropdown.DropdownEvent dropDownEvent, System.Action<int> action)
+        {
+            dropDownEvent.RemoveListener(delegate (int arg)
+            {
+                action.Invoke(arg);
+            });
+        }
+
+        /// <summary>
+        /// 添加监听
+        /// </summary>
+        /// <param name="customDropdownEvent"></param>
+        /// <param name="action"></param>
+        public static void Add(this CustomDropdown.CustomDropdownEvent customDropdownEvent, System.Action<int> action)
+        {
+            customDropdownEvent.AddListener(delegate (int arg)
+            {
+                action.Invoke(arg);
+            });
+        }
+
+        /// <summary>
+        /// 移除监听
+        /// </summary>
+        /// <param name="customDropdownEvent"></param>
+        /// <param name="action"></param>
+        public static void Remove(this CustomDropdown.CustomDropdownEvent customDropdownEvent, System.Action<int> action)
+        {
+            customDropdownEvent.RemoveListener(delegate (int arg)
+            {
+                action.Invoke(arg);
+            });
+        }
+        //==================================================================
+        /// <summary>
+        /// 添加场景加载完成回调
+        /// </summary>
+        /// <param name="action"></param>
+        public static void SceneLoaded(System.Action<UnityEngine.SceneManagement.Scene, LoadSceneMode> action)
+        {
+            // Each call subscribes another handler, and nothing in this class unsubscribes it.
+            // Calling this twice runs the action twice on every scene load.
+            SceneManager.sceneLoaded += delegate (UnityEngine.SceneManagement.Scene arg1, LoadSceneMode arg2)
+            {
+                action.Invoke(arg1, arg2);
+            };
+        }
+
+        /// <summary>
+        /// 添加场景卸载完成回调
+        /// </summary>
+        /// <param name="action"></param>
+        public static void SceneUnLoaded(System.Action<UnityEngine.SceneManagement.Scene> action)
+        {
+            // As with SceneLoaded, every call adds a handler that stays subscribed, so repeated
+            // calls repeat the action on each unload.
+            SceneManager.sceneUnloaded += delegate (UnityEngine.SceneManagement.Scene arg1)
+            {
+                action.Invoke(arg1);
+            };
+        }
+    }
+}
