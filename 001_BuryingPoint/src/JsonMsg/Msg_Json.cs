@@ -48,8 +48,8 @@ namespace BuryingPoint.JsonMsg
         {
             try
             {
-                // The {1} slot is always filled with an empty string, and Json prints the array
-                // type name, not its contents.
+                // The {1} slot is always filled with an empty string; Json is the GBK text of
+                // its first jsonLen bytes.
                 return string.Format(
        "{0}, MsgType: {1}({2}), MsgId: {3}, Kind: {4}, SourceId: {5}, Index: {6}, Count: {7}, JsonLen: {8}, Json: {9}",
                 base.ToString(),
@@ -61,7 +61,7 @@ namespace BuryingPoint.JsonMsg
                 index,
                 count,
                 jsonLen,
-                json);
+                System.Text.Encoding.GetEncoding(54936).GetString(json, 0, jsonLen));
             }
             catch (Exception e)
             {

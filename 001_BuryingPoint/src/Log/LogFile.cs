@@ -13,9 +13,7 @@ namespace BuryingPoint.Log
         {
             if (!File.Exists(outPath))
             {
-                // File.Create returns an open stream that is not disposed here, so the file may
-                // stay locked until that stream is collected.
-                File.Create(outPath);
+                File.Create(outPath).Dispose();
             }
         }
 
@@ -41,8 +39,9 @@ namespace BuryingPoint.Log
 
         public void Log(string msg, LogType logType = LogType.Log)
         {
-            // The line is built as "type:   time:message" with a CRLF but is not passed to Write.
+            // The line is built as "type:   time:message" with a CRLF.
             string logTxt = logType.ToString() + ":   " + System.DateTime.Now.ToString() + ":" + msg + "\r\n";
+            Write(logTxt);
         }
 
         private void Write(string content)

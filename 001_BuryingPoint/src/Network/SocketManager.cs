@@ -632,11 +632,14 @@ namespace BuryingPoint.Network
                         // 接受
                         int recvLen = m_socket.Receive(recvData);
 
-                        // For a TCP socket a zero-length read means the peer closed; this loop
-                        // only sleeps and reads again.
+                        // For a TCP socket a zero-length read means the peer closed: the state
+                        // becomes Close, so the next send reconnects.
                         if (recvLen <= 0)
                         {
-                            Thread.Sleep(100);
+                            Common.Log.Info("Receive| the server closed the connection");
+                            m_socket?.Close();
+                            m_socket = null;
+                            break;
                         }
                         else
                         {
@@ -653,7 +656,8 @@ namespace BuryingPoint.Network
                             string.Format(">>Receive SocketException... (ErrorCode_{0}_SocketErrorCode_{1}): {2} ", ex.ErrorCode, ex.SocketErrorCode, ex.Message),
                             ex);
                         receiveThread = null;
-                        m_socket.Close();
+                        // Close may have dropped the socket already.
+                        m_socket?.Close();
                         m_socket = null;
                         state = SocketState.Close;
                         break;
@@ -662,7 +666,8 @@ namespace BuryingPoint.Network
                     {
                         Common.Log.Exception(">>Receive exception... " + ex.Message + "   " + ex.ToString(), ex);
                         receiveThread = null;
-                        m_socket.Close();
+                        // Close may have dropped the socket already.
+                        m_socket?.Close();
                         m_socket = null;
                         state = SocketState.Close;
                         break;

@@ -18,12 +18,8 @@ namespace ETModel
         /// <param name="action"></param>
         public static void Add(this Button.ButtonClickedEvent buttonClickedEvent, System.Action action)
         {
-            // The listener added is a new wrapper delegate around the action, not the action
-            // itself.
-            buttonClickedEvent.AddListener(delegate ()
-            {
-                action.Invoke();
-            });
+            // The listener is the action's own Invoke, so Remove with the same action finds it.
+            buttonClickedEvent.AddListener(action.Invoke);
         }
 
         /// <summary>
@@ -33,10 +29,7 @@ namespace ETModel
         /// <param name="action"></param>
         public static void Remove(this Button.ButtonClickedEvent buttonClickedEvent, System.Action action)
         {
-            buttonClickedEvent.RemoveListener(delegate ()
-            {
-                action.Invoke();
-            });
+            buttonClickedEvent.RemoveListener(action.Invoke);
         }
 
         /// <summary>
@@ -47,10 +40,7 @@ namespace ETModel
         public static void Add(this InputField.SubmitEvent inputFieldValueChangedEvent, System.Action<string> action)
         {
             // The handler receives the field's text when the event fires.
-            inputFieldValueChangedEvent.AddListener(delegate (string value)
-            {
-                action.Invoke(value);
-            });
+            inputFieldValueChangedEvent.AddListener(action.Invoke);
         }
 
         /// <summary>
@@ -60,10 +50,7 @@ namespace ETModel
         /// <param name="action"></param>
         public static void Remove(this InputField.SubmitEvent inputFieldValueChangedEvent, System.Action<string> action)
         {
-            inputFieldValueChangedEvent.RemoveListener(delegate (string value)
-            {
-                action.Invoke(value);
-            });
+            inputFieldValueChangedEvent.RemoveListener(action.Invoke);
         }
 
         /// <summary>
@@ -74,10 +61,7 @@ namespace ETModel
         public static void Add(this Toggle.ToggleEvent buttonClickedEvent, System.Action<bool> action)
         {
             // The handler receives the toggle's new on or off state.
-            buttonClickedEvent.AddListener(delegate (bool b)
-            {
-                action.Invoke(b);
-            });
+            buttonClickedEvent.AddListener(action.Invoke);
         }
 
         /// <summary>
@@ -87,10 +71,7 @@ namespace ETModel
         /// <param name="action"></param>
         public static void Remove(this Toggle.ToggleEvent buttonClickedEvent, System.Action<bool> action)
         {
-            buttonClickedEvent.RemoveListener(delegate (bool b)
-            {
-                action.Invoke(b);
-            });
+            buttonClickedEvent.RemoveListener(action.Invoke);
         }
 
         /// <summary>
@@ -115,10 +96,7 @@ namespace ETModel
         public static void Add(this Dropdown.DropdownEvent dropDownEvent, System.Action<int> action)
         {
             // The handler receives the index of the selected option.
-            dropDownEvent.AddListener(delegate (int arg)
-            {
-                action.Invoke(arg);
-            });
+            dropDownEvent.AddListener(action.Invoke);
         }
 
         /// <summary>
@@ -128,10 +106,7 @@ namespace ETModel
         /// <param name="action"></param>
         public static void Remove(this Dropdown.DropdownEvent dropDownEvent, System.Action<int> action)
         {
-            dropDownEvent.RemoveListener(delegate (int arg)
-            {
-                action.Invoke(arg);
-            });
+            dropDownEvent.RemoveListener(action.Invoke);
         }
 
         /// <summary>
@@ -141,10 +116,7 @@ namespace ETModel
         /// <param name="action"></param>
         public static void Add(this CustomDropdown.CustomDropdownEvent customDropdownEvent, System.Action<int> action)
         {
-            customDropdownEvent.AddListener(delegate (int arg)
-            {
-                action.Invoke(arg);
-            });
+            customDropdownEvent.AddListener(action.Invoke);
         }
 
         /// <summary>
@@ -154,10 +126,7 @@ namespace ETModel
         /// <param name="action"></param>
         public static void Remove(this CustomDropdown.CustomDropdownEvent customDropdownEvent, System.Action<int> action)
         {
-            customDropdownEvent.RemoveListener(delegate (int arg)
-            {
-                action.Invoke(arg);
-            });
+            customDropdownEvent.RemoveListener(action.Invoke);
         }
         //==================================================================
         /// <summary>

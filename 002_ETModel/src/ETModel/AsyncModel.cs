@@ -33,6 +33,8 @@ namespace ETModel
 
 		private List<QueueItem> _actions = new List<QueueItem>();
 		private List<DelayedQueueItem> _delayed = new List<DelayedQueueItem>();
+		// Milliseconds since start-up: the clock that delayed items are due by.
+		private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		private List<QueueItem> m_CurrentActions = new List<QueueItem>();
 		private List<DelayedQueueItem> m_CurrentDelayed = new List<DelayedQueueItem>();
 
@@ -135,9 +137,8 @@ namespace ETModel
 			{
 				QueueItem action = m_CurrentActions[i];
 	
-				// A null para selects the plain Action cast, so an Action<object> submitted with a
-				// null argument is cast to Action and fails.
-				if (action.para != null)
+				// The action's own type picks the call, so an Action<object> may take a null para.
+				if (action.action is Action<object>)
 				{
 					((Action<object>)(action.action))(action.para);
 				}
@@ -150,10 +151,8 @@ namespace ETModel
 			lock (_delayed)
 			{
 				m_CurrentDelayed.Clear();
-				// Due times use DateTime.Now.Millisecond, which is 0-999 within the current second
-				// and wraps each second, not an elapsed clock; e.g. submitted at 900 ms with delay
-				// 200 gives 1100, which no later reading reaches.
-				int time = DateTime.Now.Millisecond;
+				// Due times are on the elapsed clock, in milliseconds.
+				long time = clock.ElapsedMilliseconds;
 				for (int i = 0; i < _delayed.Count; i++)
 				{
 					DelayedQueueItem delayedItem = _delayed[i];
@@ -174,7 +173,7 @@ namespace ETModel
 			for (int i = 0; i < m_CurrentDelayed.Count; i++)
 			{
 				DelayedQueueItem delayedItem = m_CurrentDelayed[i];
-				if (delayedItem.para != null)
+				if (delayedItem.action is Action<object>)
 				{
 					((Action<object>)delayedItem.action)(delayedItem.para);
 				}
@@ -187,7 +186,7 @@ namespace ETModel
 
 		/// <summary>
 		/// A delay of zero or less queues for the next drain; positive delays are in milliseconds
-		/// added to the same wrapping Millisecond value.
+		/// on the elapsed clock.
 		/// </summary>
 		public void SubmitTaskToMainThread(Action callBack, float delayTime = 0)
 		{
@@ -195,7 +194,7 @@ namespace ETModel
 			{
 				lock (_delayed)
 				{
-					_delayed.Add(new DelayedQueueItem { time = DateTime.Now.Millisecond + delayTime, action = callBack, para = null});
+					_delayed.Add(new DelayedQueueItem { time = clock.ElapsedMilliseconds + delayTime, action = callBack, para = null});
 				}
 			}
 			else
@@ -219,7 +218,7 @@ namespace ETModel
 			{
 				lock (_delayed)
 				{
-					_delayed.Add(new DelayedQueueItem { time = DateTime.Now.Millisecond + time_, action = callBack, para=paraes });
+					_delayed.Add(new DelayedQueueItem { time = clock.ElapsedMilliseconds + time_, action = callBack, para=paraes });
 				}
 			}
 			else

@@ -1,12 +1,11 @@
-using Sunyou;
-using Sunyou.Util;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
-using BRScripts;
+using Eldeto;
+using Eldeto.Util;
 namespace ETModel
 {
     public class BundleDownloaderComponent : Component

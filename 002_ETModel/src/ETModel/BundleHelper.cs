@@ -5,6 +5,8 @@ using System.IO;
 using Eldeto.Util;
 using Eldeto;
 using ETModel;
+using EM_NET_TYPE = BuryingPoint.EM_NetType;
+using VersionConfig = ETModel.ResConfig;
 
 namespace ETModel
 {

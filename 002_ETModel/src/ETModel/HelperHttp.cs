@@ -17,7 +17,7 @@ namespace ETModel
         //用于二次请求情况下的拓展字段
         public string extendError;  
         public long extendCode;
-        public WebRequestResponse(bool success, long code, string error = "")
+        public WebRequestResponse(bool success, long code = 0, string error = "")
         {
             this.success = success;
             this.code = code;
@@ -132,6 +132,13 @@ namespace ETModel
             this.Request.SendWebRequest();
             return tcs.Task;
         }
+    }
+
+    /// <summary>
+    /// UnityWebRequestAsync under its old name.
+    /// </summary>
+    public class WWWAsync : UnityWebRequestAsync
+    {
     }
 
     [ObjectSystem]

@@ -3,7 +3,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using ETModel;
-using Brivolio;
+using Lunity;
 
 namespace ETModel
 {

@@ -72,9 +72,8 @@ namespace ETModel
 
         public object Clone()
         {            
-            // Always resets isEncryption to false, and the clone shares the same msg and msgBytes
-            // references rather than copying them.
-            return new MessageItem(idMain, idSub, msg, msgBytes, false);
+            // The clone shares the same msg and msgBytes references rather than copying them.
+            return new MessageItem(idMain, idSub, msg, msgBytes, isEncryption);
         }
 
         public static MessageItem Clone(MessageItem item)

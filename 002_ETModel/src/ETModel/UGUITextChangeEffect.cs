@@ -56,7 +56,7 @@ namespace ETModel
 
         /// <summary>
         /// Waits DelayTime, then steps the shown value from mOldCount toward mNewCount, pausing
-        /// three frame ends between steps. t adds the whole time since startTime on each pass. The
+        /// three frame ends between steps. t is the time since startTime. The
         /// loop ends once t reaches 95% of ChangeTime, and the exact target is then written.
         /// </summary>
         IEnumerator OnSmoothChange()
@@ -74,7 +74,7 @@ namespace ETModel
                 // Lerp works in float, so large values are approximate during the animation.
                 // Negative results show as 0 and fractions round up.
                 a = Mathf.Lerp(mOldCount, mNewCount, t);
-                t = t + (curTime - startTime);
+                t = curTime - startTime;
                 if (a < 0)
                 {
                     a = 0;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Eldeto.Util;
 using Lunity;
-using EldetoGame;
 using Eldeto;
 
 namespace ETModel

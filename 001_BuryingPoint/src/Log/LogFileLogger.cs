@@ -1,0 +1,42 @@
+using System;
+
+namespace BuryingPoint.Log
+{
+    /// <summary>
+    /// The default Common.Log: writes each message at or above Level through LogFile.
+    /// </summary>
+    public sealed class LogFileLogger : ILogger
+    {
+        private static readonly object m_lock = new object();
+
+        public EM_LOG_LEVEL Level = EM_LOG_LEVEL.INFO;
+
+        public void Verbose(string content, params object[] args) { write(EM_LOG_LEVEL.VERBOSE, LogType.Log, content, args); }
+        public void Info(string content, params object[] args) { write(EM_LOG_LEVEL.INFO, LogType.Log, content, args); }
+        public void Warning(string content, params object[] args) { write(EM_LOG_LEVEL.WARNING, LogType.LogWarnning, content, args); }
+        public void Error(string content, params object[] args) { write(EM_LOG_LEVEL.ERROR, LogType.LogError, content, args); }
+
+        public void Exception(string content, Exception exp, params object[] args)
+        {
+            write(EM_LOG_LEVEL.EXCEPTION, LogType.LogError, content, args, exp);
+        }
+
+        private void write(EM_LOG_LEVEL level, LogType logType, string content, object[] args, Exception exp = null)
+        {
+            if (level < Level)
+            {
+                return;
+            }
+            string msg = args == null || args.Length == 0 ? content : string.Format(content, args);
+            if (exp != null)
+            {
+                msg += " " + exp;
+            }
+            // The socket threads log at the same time; the file takes one writer at a time.
+            lock (m_lock)
+            {
+                LogFile.Instance.Log(msg, logType);
+            }
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("ETModel")]
+[assembly: InternalsVisibleTo("Tests")]
+[assembly: InternalsVisibleTo("BuryingPointExample")]

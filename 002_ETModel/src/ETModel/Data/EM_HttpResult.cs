@@ -1,0 +1,12 @@
+namespace ETModel
+{
+	/// <summary>
+	/// Outcome of a web call held by WebResult.
+	/// </summary>
+	public enum EM_HttpResult
+	{
+		Success,
+		Fail,
+		TimeOut,
+	}
+}
