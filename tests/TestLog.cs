@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Threading;
 using BuryingPoint;
 
+// The Unity stand-in, the game's singletons and SocketManager are one per process.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>Keeps what BuryingPoint logs so that tests can read it.</summary>
