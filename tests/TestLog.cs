@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using BuryingPoint;
 
-// The Unity stand-in, the game's singletons and SocketManager are one per process.
+// The Unity stand-in, the game's singletons and SocketManager are one per process. Destroying
+// Init closes SocketManager for good, so the socket collection runs before the others.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Xunit.TestCollectionOrderer("Tests.SocketFirst", "Tests")]
 
 namespace Tests
 {
@@ -33,6 +37,35 @@ namespace Tests
             }
         }
 
+        /// <summary>Runs an example program of the test output under mono and gives what it printed.</summary>
+        public static string RunExample(string exe, out int exitCode)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", exe)
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            using (Process example = Process.Start(start))
+            {
+                string output = example.StandardOutput.ReadToEnd();
+                example.WaitForExit();
+                exitCode = example.ExitCode;
+                return output;
+            }
+        }
+
+        /// <summary>The game set up as Init.Start sets it up, with the scene's panel root.</summary>
+        public static void StartGame(UnityHost.Host host)
+        {
+            object scene = global::ETModel.Game.Scene;
+            global::ETModel.Game.Close();
+            global::ETModel.Game.EventSystem.Add(global::ETModel.DLLType.Model, typeof(global::ETModel.Init).Assembly);
+            global::ETModel.Game.Scene.AddComponent<global::ETModel.UIComponent>();
+            global::ETModel.Game.Scene.AddComponent<global::ETModel.ResourcesComponent>();
+            host.MakeScene();
+        }
+
         public static bool WaitFor(Func<bool> done, int milliseconds = 5000)
         {
             for (int waited = 0; waited < milliseconds && !done(); waited += 50)
@@ -40,6 +73,14 @@ namespace Tests
                 Thread.Sleep(50);
             }
             return done();
+        }
+    }
+
+    public sealed class SocketFirst : Xunit.ITestCollectionOrderer
+    {
+        public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName == "socket" ? 0 : 1);
         }
     }
 }

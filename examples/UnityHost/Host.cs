@@ -24,19 +24,31 @@ namespace UnityHost
 		public static readonly string Root = Path.Combine(Path.GetTempPath(), "unityhost-" + System.Diagnostics.Process.GetCurrentProcess().Id);
 		public static readonly string Sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample");
 
+		/// <summary>
+		/// The caller's synchronization context, put back by Dispose: Player.Reset installs the
+		/// main thread's own, as Unity does (a test runner's would take the scripts' continuations).
+		/// </summary>
+		private readonly SynchronizationContext context = SynchronizationContext.Current;
+
 		public readonly CdnServer Cdn;
 		public readonly CollectorServer Collector;
+
+		/// <summary>
+		/// One CDN port per process: VersionManager keeps the VersionSetter it first loads.
+		/// </summary>
+		private static readonly int CdnPort = new CdnServer(".").Port;
 
 		public Host(bool collector = true)
 		{
 			UnityEngine.Player.Reset();
+			NewStart();
 			if (Directory.Exists(Root))
 			{
 				Directory.Delete(Root, true);
 			}
 			CopyDir(Path.Combine(Sample, "Cdn"), Path.Combine(Root, "cdn"));
 			CopyDir(Path.Combine(Sample, "StreamingAssets"), Path.Combine(Root, "data/StreamingAssets"));
-			Cdn = new CdnServer(Path.Combine(Root, "cdn"));
+			Cdn = new CdnServer(Path.Combine(Root, "cdn"), CdnPort);
 			Cdn.Start();
 			if (collector)
 			{
@@ -56,6 +68,24 @@ namespace UnityHost
 			UnityEngine.Player.Platform = RuntimePlatform.Android;
 			UnityEngine.Player.Version = "1.0.0";
 			UnityEngine.Player.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		}
+
+		/// <summary>
+		/// The scripts' statics as a newly started app has them (one process runs several starts).
+		/// </summary>
+		private static void NewStart()
+		{
+			object scene = Game.Scene;
+			Game.Close();
+			VersionManager.Instance.RemoteVersionInfo = null;
+			VersionManager.Instance.LocalVersionInfo = null;
+			VersionManager.Instance.RemoteCommonResConfig = null;
+			VersionManager.Instance.RemoteGameResConfig = null;
+			VersionManager.Instance.CodeJson = null;
+			BundleHelper.ContinueGameWhileAppFullForceUpdate = false;
+			ResourcesComponent.AssetBundleManifestObjectList.Clear();
+			ResourcesComponent.GameAssetBundleManifestObjectList.Clear();
+			PlatformHandle.NeedReqSettingConfig = true;
 		}
 
 		private static void Patch(string file, string from, string to)
@@ -80,7 +110,8 @@ namespace UnityHost
 		}
 
 		/// <summary>
-		/// The scene objects that Init and UIViewManager find by path, as the scene would hold them.
+		/// The scene objects that Init and UIViewManager find by path, as the scene would hold them
+		/// (UI objects, with RectTransforms).
 		/// </summary>
 		public void MakeScene()
 		{
@@ -97,6 +128,7 @@ namespace UnityHost
 		public static GameObject Child(GameObject parent, string name)
 		{
 			GameObject child = new GameObject(name);
+			child.AddComponent<RectTransform>();
 			child.transform.SetParent(parent.transform);
 			return child;
 		}
@@ -126,6 +158,7 @@ namespace UnityHost
 		public void Dispose()
 		{
 			UnityEngine.Player.Reset();
+			SynchronizationContext.SetSynchronizationContext(context);
 			Cdn.Dispose();
 			Collector?.Dispose();
 		}

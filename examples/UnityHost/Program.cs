@@ -6,8 +6,8 @@ namespace UnityHost
 {
 	/// <summary>
 	/// Plays Unity's part for the client scripts: starts the CDN and collector stand-ins, adds
-	/// Init to the scene, runs frames until the downloaded Lua entry has run (or a timeout), quits,
-	/// and prints what happened.
+	/// Init to the scene, passes on the platform SDK's location message, runs frames until the
+	/// downloaded Lua entry has run (or a timeout), quits, and prints what happened.
 	/// </summary>
 	public static class Program
 	{
@@ -17,6 +17,9 @@ namespace UnityHost
 			{
 				host.MakeScene();
 				host.StartInit();
+				// The platform SDK reports the device's location once Init has made PlatformHandle.
+				Host.RunUntil(() => UnityEngine.GameObject.Find("PlatformHandle") != null, 5);
+				UnityEngine.GameObject.Find("PlatformHandle")?.SendMessage("OnLocation", "{\"city\":\"local\"}");
 				bool ran = Host.RunUntil(() => host.Collector.Records.Any(r => r.EventId == "lua_entry_run"), 30);
 				UnityEngine.Player.Quit();
 				Host.RunUntil(() => false, 0.5f);

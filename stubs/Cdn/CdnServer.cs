@@ -17,6 +17,10 @@ namespace Stubs.Cdn
         private Thread thread;
 
         public int Port { get; private set; }
+
+        /// <summary>Milliseconds each answer waits first, as over a slow network (0: none).</summary>
+        public int Delay { get; set; }
+
         public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
 
         /// <summary>The paths asked for so far, in order (a copy).</summary>
@@ -62,6 +66,7 @@ namespace Stubs.Cdn
         {
             string path = Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath);
             lock (requests) { requests.Add(path); }
+            if (Delay > 0) Thread.Sleep(Delay);
             string file = Path.GetFullPath(Path.Combine(root, path.TrimStart('/')));
             bool inside = file.StartsWith(root, StringComparison.Ordinal);
             if (ctx.Request.HttpMethod != "GET" || !inside || !File.Exists(file))

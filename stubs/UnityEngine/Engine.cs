@@ -1,6 +1,7 @@
 // Stand-in for Unity's player loop (internal): the scene's objects, the lifecycle messages sent to
 // scripts (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause,
-// OnApplicationQuit), coroutines, Invoke timers and deferred destruction. Player drives it.
+// OnApplicationQuit), coroutines, Invoke timers, deferred destruction and the main thread's
+// synchronization context. Player drives it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,6 +21,12 @@ namespace UnityEngine
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_Methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         internal static int MainThreadId = Thread.CurrentThread.ManagedThreadId;
+
+        /// <summary>
+        /// The main thread's synchronization context, as Unity installs one: an await resumed from
+        /// another thread continues on the main thread in the next frame.
+        /// </summary>
+        internal static readonly MainThreadContext MainContext = new MainThreadContext();
 
         const int WaitFrame = 0;
         const int WaitTime = 1;
@@ -279,9 +286,14 @@ namespace UnityEngine
         internal static void Frame(float deltaTime)
         {
             MainThreadId = Thread.CurrentThread.ManagedThreadId;
+            if (SynchronizationContext.Current == null)
+            {
+                SynchronizationContext.SetSynchronizationContext(MainContext);
+            }
             Time.Advance(deltaTime);
             Input.BeginFrame();
             DispatchOperations();
+            MainContext.Run();
 
             bool started = true;
             while (started)
@@ -688,6 +700,8 @@ namespace UnityEngine
         internal static void Reset()
         {
             MainThreadId = Thread.CurrentThread.ManagedThreadId;
+            MainContext.Clear();
+            SynchronizationContext.SetSynchronizationContext(MainContext);
             DestroyRoots(true);
             SceneObjects.Clear();
             Behaviours.Clear();
@@ -697,6 +711,54 @@ namespace UnityEngine
             lock (s_Operations)
             {
                 s_Operations.Clear();
+            }
+        }
+    }
+
+    internal sealed class MainThreadContext : SynchronizationContext
+    {
+        private readonly Queue<KeyValuePair<SendOrPostCallback, object>> m_Posted = new Queue<KeyValuePair<SendOrPostCallback, object>>();
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            lock (m_Posted)
+            {
+                m_Posted.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+            }
+        }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            d(state);
+        }
+
+        internal void Clear()
+        {
+            lock (m_Posted)
+            {
+                m_Posted.Clear();
+            }
+        }
+
+        /// <summary>Runs what was posted before this frame; later posts wait for the next one.</summary>
+        internal void Run()
+        {
+            KeyValuePair<SendOrPostCallback, object>[] posted;
+            lock (m_Posted)
+            {
+                posted = m_Posted.ToArray();
+                m_Posted.Clear();
+            }
+            foreach (KeyValuePair<SendOrPostCallback, object> item in posted)
+            {
+                try
+                {
+                    item.Key(item.Value);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using BuryingPoint;
@@ -99,6 +98,7 @@ namespace Tests.BuryingPoint
         [Fact]
         public void AnswersAreLoggedWithTheirStatus()
         {
+            Common.Log = socket.Log;
             socket.SendAndWait("answer_check");
             Assert.True(TestLog.WaitFor(() => socket.Log.Lines.Any(l => l.StartsWith("Receive|") && l.Contains("MsgType: (1)") && l.Contains("Json: {\"status\":0}") && l.EndsWith("status:0"))));
         }
@@ -133,21 +133,12 @@ namespace Tests.BuryingPoint
         [Fact]
         public void CloseShutsTheSocketAndRefusesLaterSends()
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "BuryingPointExample.exe")
-            {
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                RedirectStandardOutput = true,
-                UseShellExecute = false,
-            };
-            using (Process example = Process.Start(start))
-            {
-                string output = example.StandardOutput.ReadToEnd();
-                example.WaitForExit();
-                Assert.Contains("the collector decoded 2 records:", output);
-                Assert.Contains("closed; connected = False", output);
-                Assert.Contains("send after close: refused", output);
-                Assert.Equal(0, example.ExitCode);
-            }
+            int exitCode;
+            string output = TestLog.RunExample("BuryingPointExample.exe", out exitCode);
+            Assert.Contains("the collector decoded 2 records:", output);
+            Assert.Contains("closed; connected = False", output);
+            Assert.Contains("send after close: refused", output);
+            Assert.Equal(0, exitCode);
         }
     }
 }

@@ -157,12 +157,19 @@ namespace ETModel
 
 		/// <summary>
 		/// Queues the record behind the ones before it; the socket work runs on the thread pool.
+		/// While Init is quitting (started, no longer playing) the caller waits for it, since the
+		/// socket is closed right after.
 		/// </summary>
 		private static void Send(BuryingPointReq req)
 		{
+			Task task;
 			lock (s_SendLock)
 			{
-				s_SendTask = s_SendTask.ContinueWith(t => SendNow(req), TaskScheduler.Default);
+				task = s_SendTask = s_SendTask.ContinueWith(t => SendNow(req), TaskScheduler.Default);
+			}
+			if (Init.Instance != null && !Init.IsPlaying)
+			{
+				task.Wait(2000);
 			}
 		}
 

@@ -4,43 +4,46 @@ namespace ETModel
 {
 	/// <summary>
 	/// The log BuryingPoint writes through once BRDataManager.Start has run: ETModel.Log, so the
-	/// socket threads' messages land in the game's own log. Warnings have no level of their own
-	/// there and go out as Info.
+	/// socket threads' messages land in the game's own log. A log that fails is dropped:
+	/// SocketManager also logs from its finalizer, when the console may already be closed, and a
+	/// throw there ends the process.
 	/// </summary>
 	internal sealed class BRLogger : BuryingPoint.ILogger
 	{
 		public void Verbose(string content, params object[] args)
 		{
-			Log.Debug(Format(content, args));
+			Write(Log.Debug, content, args);
 		}
 
 		public void Info(string content, params object[] args)
 		{
-			Log.Info(Format(content, args));
+			Write(Log.Info, content, args);
 		}
 
 		public void Warning(string content, params object[] args)
 		{
-			Log.Info("[Warning] " + Format(content, args));
+			Write(Log.Warning, content, args);
 		}
 
 		public void Error(string content, params object[] args)
 		{
-			Log.Error(Format(content, args));
+			Write(Log.Error, content, args);
 		}
 
 		public void Exception(string content, Exception exp, params object[] args)
 		{
-			Log.Exp(Format(content, args), exp);
+			Write(msg => Log.Exp(msg, exp), content, args);
 		}
 
-		private static string Format(string content, object[] args)
+		private static void Write(Action<string> log, string content, object[] args)
 		{
-			if (args == null || args.Length == 0)
+			try
 			{
-				return content;
+				log(args == null || args.Length == 0 ? content : string.Format(content, args));
 			}
-			return string.Format(content, args);
+			catch (Exception)
+			{
+			}
 		}
 	}
 }
