@@ -3,7 +3,6 @@
 // numbers, strings, booleans and enums (as their number) become plain Lua values; arrays become
 // Lua sequences; a delegate made from a Lua function goes back as that function.
 using System;
-using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;

@@ -13,7 +13,6 @@ namespace BestHTTP.Logger
         Warning,
         Error,
         Exception,
-        None
     }
 
     public interface ILogger

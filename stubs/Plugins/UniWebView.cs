@@ -1,6 +1,5 @@
 // Stand-in for the UniWebView plug-in's logger: the UniWebViewLogger singleton with its level
-// threshold and an installable IUniWebViewLogger that receives what passes the threshold
-// (UnityEngine.Debug when none is installed).
+// threshold (LogLevel) and an installable IUniWebViewLogger (Logger); no plug-in code logs here.
 
 /// <summary>Where UniWebViewLogger sends a message that passes its level.</summary>
 public interface IUniWebViewLogger
@@ -15,8 +14,7 @@ public class UniWebViewLogger
         Verbose = 0,
         Debug = 10,
         Info = 20,
-        Critical = 80,
-        Off = 99
+        Critical = 80
     }
 
     private static readonly UniWebViewLogger instance = new UniWebViewLogger();
@@ -26,35 +24,14 @@ public class UniWebViewLogger
         get { return instance; }
     }
 
-    /// <summary>Messages below this level are dropped; Off drops everything.</summary>
+    /// <summary>Messages below this level are dropped.</summary>
     public Level LogLevel { get; set; }
 
-    /// <summary>Receiver of the messages; null writes them to UnityEngine.Debug.</summary>
+    /// <summary>Receiver of the messages.</summary>
     public IUniWebViewLogger Logger { get; set; }
 
     private UniWebViewLogger()
     {
         LogLevel = Level.Critical;
-    }
-
-    /// <summary>The plug-in's one way to log: passes the message on when level is at least LogLevel.</summary>
-    public void Log(Level level, string message)
-    {
-        if (LogLevel == Level.Off || level < LogLevel)
-        {
-            return;
-        }
-        if (Logger != null)
-        {
-            Logger.Log(level, message);
-        }
-        else if (level >= Level.Critical)
-        {
-            UnityEngine.Debug.LogError("[UniWebView] " + message);
-        }
-        else
-        {
-            UnityEngine.Debug.Log("[UniWebView] " + message);
-        }
     }
 }

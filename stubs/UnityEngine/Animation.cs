@@ -17,27 +17,12 @@ namespace UnityEngine
             get { return m_Playing && !m_Destroyed; }
         }
 
-        public bool isStopped
-        {
-            get { return !isPlaying; }
-        }
-
-        public void Play()
-        {
-            Play(true);
-        }
-
         public void Play(bool withChildren)
         {
             foreach (ParticleSystem ps in Targets(withChildren))
             {
                 ps.m_Playing = true;
             }
-        }
-
-        public void Stop()
-        {
-            Stop(true);
         }
 
         public void Stop(bool withChildren)

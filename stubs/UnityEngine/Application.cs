@@ -18,25 +18,6 @@ namespace UnityEngine
             get { return Player.Platform; }
         }
 
-        public static bool isMobilePlatform
-        {
-            get { return Player.Platform == RuntimePlatform.Android || Player.Platform == RuntimePlatform.IPhonePlayer; }
-        }
-
-        public static bool isEditor
-        {
-            get
-            {
-                RuntimePlatform p = Player.Platform;
-                return p == RuntimePlatform.WindowsEditor || p == RuntimePlatform.OSXEditor || p == RuntimePlatform.LinuxEditor;
-            }
-        }
-
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         /// <summary>Player.PersistentDataPath; the folder is created if missing.</summary>
         public static string persistentDataPath
         {

@@ -2,7 +2,6 @@
 // no pixels are kept), Sprite (a rectangle of a texture), AssetBundle (LoadFromFile gives a bundle
 // for an existing file; it holds only its blank AssetBundleManifest) and AssetBundleManifest.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -127,29 +126,16 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        Texture2D m_Texture;
         Rect m_Rect;
-        Vector2 m_Pivot;
         float m_PixelsPerUnit = 100f;
 
         Sprite()
         {
         }
 
-        public Texture2D texture
-        {
-            get { return m_Texture; }
-        }
-
         public Rect rect
         {
             get { return m_Rect; }
-        }
-
-        /// <summary>The pivot in pixels from the rect's corner.</summary>
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
         }
 
         public float pixelsPerUnit
@@ -162,13 +148,10 @@ namespace UnityEngine
             return Create(texture, rect, pivot, 100f);
         }
 
-        /// <summary>pivot is relative to the rect (0..1).</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             Sprite s = new Sprite();
-            s.m_Texture = texture;
             s.m_Rect = rect;
-            s.m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             s.m_PixelsPerUnit = pixelsPerUnit;
             return s;
         }
@@ -178,16 +161,6 @@ namespace UnityEngine
     {
         internal AssetBundleManifest()
         {
-        }
-
-        public string[] GetAllAssetBundles()
-        {
-            return new string[0];
-        }
-
-        public string[] GetAllDependencies(string assetBundleName)
-        {
-            return new string[0];
         }
     }
 
@@ -215,11 +188,6 @@ namespace UnityEngine
         public Object LoadAsset(string name)
         {
             return LoadAsset(name, typeof(Object));
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return LoadAsset(name, typeof(T)) as T;
         }
 
         /// <summary>"AssetBundleManifest" gives the bundle's (blank) manifest; nothing else is held.</summary>

@@ -1,14 +1,11 @@
 // Stand-in for Unity's UnityEngine.AudioSource and UnityEngine.AudioClip. No sound is made: an
 // AudioSource plays a clip for clip.length seconds of game time (Time.time), forever when looping;
 // Pause freezes the position, UnPause goes on from it.
-using System;
-
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
         int m_Samples;
-        int m_Channels = 1;
         int m_Frequency = 44100;
 
         AudioClip()
@@ -20,27 +17,11 @@ namespace UnityEngine
             get { return m_Frequency <= 0 ? 0f : (float)m_Samples / m_Frequency; }
         }
 
-        public int samples
-        {
-            get { return m_Samples; }
-        }
-
-        public int channels
-        {
-            get { return m_Channels; }
-        }
-
-        public int frequency
-        {
-            get { return m_Frequency; }
-        }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             AudioClip clip = new AudioClip();
             clip.name = name;
             clip.m_Samples = lengthSamples;
-            clip.m_Channels = channels;
             clip.m_Frequency = frequency;
             return clip;
         }
@@ -53,7 +34,6 @@ namespace UnityEngine
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] int m_Priority = 128;
         [SerializeField] float m_Volume = 1f;
-        [SerializeField] bool m_Mute;
 
         bool m_Playing;
         bool m_Paused;
@@ -95,12 +75,6 @@ namespace UnityEngine
         {
             get { return m_Volume; }
             set { m_Volume = Mathf.Clamp01(value); }
-        }
-
-        public bool mute
-        {
-            get { return m_Mute; }
-            set { m_Mute = value; }
         }
 
         /// <summary>Seconds of the clip played so far.</summary>

@@ -22,42 +22,10 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
-    public interface IPointerEnterHandler : IEventSystemHandler
-    {
-        void OnPointerEnter(PointerEventData eventData);
-    }
-
-    public interface IPointerExitHandler : IEventSystemHandler
-    {
-        void OnPointerExit(PointerEventData eventData);
-    }
-
-    public interface IBeginDragHandler : IEventSystemHandler
-    {
-        void OnBeginDrag(PointerEventData eventData);
-    }
-
-    public interface IDragHandler : IEventSystemHandler
-    {
-        void OnDrag(PointerEventData eventData);
-    }
-
-    public interface IEndDragHandler : IEventSystemHandler
-    {
-        void OnEndDrag(PointerEventData eventData);
-    }
-
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem)
         {
-        }
-
-        public bool used { get; private set; }
-
-        public void Use()
-        {
-            used = true;
         }
     }
 
@@ -66,8 +34,6 @@ namespace UnityEngine.EventSystems
         public enum InputButton
         {
             Left = 0,
-            Right = 1,
-            Middle = 2,
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -78,19 +44,7 @@ namespace UnityEngine.EventSystems
         /// <summary>Whether the press still counts as a click (a drag clears it).</summary>
         public bool eligibleForClick { get; set; }
 
-        public int pointerId { get; set; }
-
-        public Vector2 position { get; set; }
-
-        public Vector2 pressPosition { get; set; }
-
-        public Vector2 delta { get; set; }
-
         public InputButton button { get; set; }
-
-        public int clickCount { get; set; }
-
-        public GameObject pointerPress { get; set; }
     }
 
     /// <summary>Base of UI components; the lifecycle methods are virtual so subclasses override them.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent lists of listeners
-// (AddListener, RemoveListener removing every equal delegate, RemoveAllListeners, Invoke).
+// (AddListener, RemoveListener removing every equal delegate, Invoke).
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -32,11 +32,6 @@ namespace UnityEngine.Events
             m_Calls.RemoveAll(c => c == call);
         }
 
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in Snapshot(m_Calls))
@@ -60,44 +55,11 @@ namespace UnityEngine.Events
             m_Calls.RemoveAll(c => c == call);
         }
 
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in Snapshot(m_Calls))
             {
                 call(arg0);
-            }
-        }
-    }
-
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        readonly List<UnityAction<T0, T1>> m_Calls = new List<UnityAction<T0, T1>>();
-
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            m_Calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            m_Calls.RemoveAll(c => c == call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> call in Snapshot(m_Calls))
-            {
-                call(arg0, arg1);
             }
         }
     }

@@ -3,7 +3,6 @@
 // UnityEngine.Rendering.SplashScreen. Device values come from Player.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 namespace UnityEngine
 {
@@ -13,7 +12,6 @@ namespace UnityEngine
         internal static double s_Time;
         static float s_DeltaTime;
         static int s_FrameCount;
-        static readonly Stopwatch s_Clock = Stopwatch.StartNew();
 
         public static float time
         {
@@ -28,11 +26,6 @@ namespace UnityEngine
         public static int frameCount
         {
             get { return s_FrameCount; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)s_Clock.Elapsed.TotalSeconds; }
         }
 
         internal static void Advance(float deltaTime)
@@ -59,11 +52,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
 
         public static bool GetKeyUp(KeyCode key)
-        {
-            return s_ThisFrame.Contains(key);
-        }
-
-        public static bool GetKeyDown(KeyCode key)
         {
             return s_ThisFrame.Contains(key);
         }
@@ -95,57 +83,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        Alpha0 = 48,
-        Alpha1 = 49,
-        Alpha2 = 50,
-        Alpha3 = 51,
-        Alpha4 = 52,
-        Alpha5 = 53,
-        Alpha6 = 54,
-        Alpha7 = 55,
-        Alpha8 = 56,
-        Alpha9 = 57,
-        A = 97,
-        B = 98,
-        C = 99,
-        D = 100,
-        E = 101,
-        F = 102,
-        G = 103,
-        H = 104,
-        I = 105,
-        J = 106,
-        K = 107,
-        L = 108,
-        M = 109,
-        N = 110,
-        O = 111,
-        P = 112,
-        Q = 113,
-        R = 114,
-        S = 115,
-        T = 116,
-        U = 117,
-        V = 118,
-        W = 119,
-        X = 120,
-        Y = 121,
-        Z = 122,
-        Delete = 127,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        Home = 278,
-        Menu = 319,
-        Mouse0 = 323,
-        Mouse1 = 324,
     }
 
     public static class Screen
@@ -160,7 +98,6 @@ namespace UnityEngine
 
     public sealed class SleepTimeout
     {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 
@@ -168,19 +105,9 @@ namespace UnityEngine
     {
         static int s_Level;
 
-        public static void SetQualityLevel(int index)
-        {
-            SetQualityLevel(index, true);
-        }
-
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)
         {
             s_Level = index;
-        }
-
-        public static int GetQualityLevel()
-        {
-            return s_Level;
         }
     }
 
@@ -215,8 +142,6 @@ namespace UnityEngine
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
     }
 
     public enum NetworkReachability
@@ -238,14 +163,8 @@ namespace UnityEngine
     public enum TextAnchor
     {
         UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
         MiddleLeft = 3,
         MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8,
     }
 
     public class UnityException : Exception
@@ -274,19 +193,6 @@ namespace UnityEngine
         {
             m_Type0 = requiredComponent;
         }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
     }
 
     /// <summary>AddComponent refuses a second component of this type on one object.</summary>
@@ -298,11 +204,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
-        public AddComponentMenu(string menuName)
-        {
-            componentMenu = menuName;
-        }
-
         public AddComponentMenu(string menuName, int order)
         {
             componentMenu = menuName;
@@ -334,7 +235,6 @@ namespace UnityEngine.Rendering
         public enum StopBehavior
         {
             StopImmediate = 0,
-            FadeOut = 1,
         }
 
         public static bool isFinished { get; private set; }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.MonoBehaviour and its coroutine/yield types. The engine (Engine.cs)
 // finds the magic methods (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy,
 // OnApplicationPause, OnApplicationQuit) by reflection and runs them; coroutines and
-// Invoke/InvokeRepeating are stepped by Player.Frame.
+// InvokeRepeating are stepped by Player.Frame.
 using System;
 using System.Collections;
 
@@ -26,28 +26,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in Engine.Coroutines.ToArray())
-            {
-                if (co.m_Owner == this && co.m_Routine == routine)
-                {
-                    Engine.FinishCoroutine(co);
-                }
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
-        }
-
-        /// <summary>Calls methodName (no arguments) after time seconds of game time.</summary>
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time, -1f);
-        }
-
         /// <summary>Calls methodName after time seconds, then every repeatRate seconds.</summary>
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
@@ -57,11 +35,6 @@ namespace UnityEngine
         public void CancelInvoke()
         {
             Engine.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvoke(this, methodName);
         }
     }
 
@@ -110,11 +83,6 @@ namespace UnityEngine
         public bool isDone
         {
             get { return m_IsDone; }
-        }
-
-        public virtual float progress
-        {
-            get { return m_IsDone ? 1f : 0f; }
         }
 
         /// <summary>Raised on the main thread (during Player.Frame) once the operation is done.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.PlayerPrefs: int/float/string values by key, kept in
+// Stand-in for Unity's UnityEngine.PlayerPrefs: int/string values by key, kept in
 // persistentDataPath/PlayerPrefs.json (read on first use for that path, written on every change).
 using System;
 using System.Collections.Generic;
@@ -113,27 +113,7 @@ namespace UnityEngine
             return Get(key, 0);
         }
 
-        public static int GetInt(string key, int defaultValue)
-        {
-            return Get(key, defaultValue);
-        }
-
         public static void SetInt(string key, int value)
-        {
-            Set(key, value);
-        }
-
-        public static float GetFloat(string key)
-        {
-            return Get(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Get(key, defaultValue);
-        }
-
-        public static void SetFloat(string key, float value)
         {
             Set(key, value);
         }
@@ -151,35 +131,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Set(key, value ?? "");
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (s_Lock)
-            {
-                if (key != null && Values.Remove(key))
-                {
-                    Write();
-                }
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                Values.Clear();
-                Write();
-            }
-        }
-
-        /// <summary>Values are already written on every change.</summary>
-        public static void Save()
-        {
-            lock (s_Lock)
-            {
-                Write();
-            }
         }
 
         internal static void ClearCache()

@@ -31,11 +31,6 @@ namespace UnityEngine.SceneManagement
         {
             get { return m_Handle; }
         }
-
-        public bool IsValid()
-        {
-            return m_Handle != 0;
-        }
     }
 
     public static class SceneManager
@@ -47,16 +42,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         public static event UnityAction<Scene> sceneUnloaded;
-
-        public static Scene GetActiveScene()
-        {
-            return s_Active;
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            LoadScene(sceneName, LoadSceneMode.Single);
-        }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {

@@ -142,11 +142,6 @@ namespace UnityEngine
             SetSiblingIndex(0);
         }
 
-        public int GetSiblingIndex()
-        {
-            return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null)
@@ -208,8 +203,6 @@ namespace UnityEngine
     {
         internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
         internal Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-        internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 
         internal RectTransform()
         {
@@ -219,31 +212,6 @@ namespace UnityEngine
         {
             get { return m_SizeDelta; }
             set { m_SizeDelta = value; }
-        }
-
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-            set { m_Pivot = value; }
-        }
-
-        public Vector2 anchorMin
-        {
-            get { return m_AnchorMin; }
-            set { m_AnchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return m_AnchorMax; }
-            set { m_AnchorMax = value; }
-        }
-
-        /// <summary>The x/y of localPosition (anchors are not laid out here).</summary>
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
-            set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
         }
 
         /// <summary>The local rectangle: sizeDelta placed around the pivot.</summary>
@@ -260,8 +228,6 @@ namespace UnityEngine
             {
                 rt.m_SizeDelta = m_SizeDelta;
                 rt.m_Pivot = m_Pivot;
-                rt.m_AnchorMin = m_AnchorMin;
-                rt.m_AnchorMax = m_AnchorMax;
             }
         }
     }

@@ -3,7 +3,6 @@
 // they keep their values and raise their events as Unity's do (a value change raises onValueChanged;
 // OnPointerClick clicks a Button or flips a Toggle).
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -12,14 +11,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] Color m_Color = Color.white;
-
-        public virtual Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
-
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
@@ -34,7 +25,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] string m_Text = "";
         [SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
-        [SerializeField] int m_FontSize = 14;
 
         public virtual string text
         {
@@ -47,29 +37,16 @@ namespace UnityEngine.UI
             get { return m_Alignment; }
             set { m_Alignment = value; }
         }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
-        }
     }
 
     public class Image : MaskableGraphic
     {
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite
         {
             get { return m_Sprite; }
             set { m_Sprite = value; }
-        }
-
-        public float fillAmount
-        {
-            get { return m_FillAmount; }
-            set { m_FillAmount = Mathf.Clamp01(value); }
         }
 
         /// <summary>The sprite's pixels per unit over the reference 100 (1 without a sprite).</summary>
@@ -94,12 +71,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
 
         public virtual bool IsInteractable()
         {
@@ -182,26 +153,6 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set
-            {
-                m_MinValue = value;
-                this.value = m_Value;
-            }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set
-            {
-                m_MaxValue = value;
-                this.value = m_Value;
-            }
-        }
-
         /// <summary>Clamped to [minValue, maxValue]; a change raises onValueChanged.</summary>
         public virtual float value
         {
@@ -230,38 +181,6 @@ namespace UnityEngine.UI
         public class OnChangeEvent : UnityEvent<string>
         {
         }
-
-        [SerializeField] string m_Text = "";
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-        public SubmitEvent onEndEdit
-        {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        /// <summary>Setting a different text raises onValueChanged with it.</summary>
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                string v = value ?? "";
-                if (m_Text == v)
-                {
-                    return;
-                }
-                m_Text = v;
-                m_OnValueChanged.Invoke(v);
-            }
-        }
     }
 
     public class Dropdown : Selectable
@@ -270,83 +189,11 @@ namespace UnityEngine.UI
         public class DropdownEvent : UnityEvent<int>
         {
         }
-
-        [Serializable]
-        public class OptionData
-        {
-            public string text;
-            public Sprite image;
-
-            public OptionData()
-            {
-            }
-
-            public OptionData(string text)
-            {
-                this.text = text;
-            }
-        }
-
-        [SerializeField] int m_Value;
-        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-
-        public DropdownEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        public List<OptionData> options
-        {
-            get { return m_Options; }
-            set { m_Options = value; }
-        }
-
-        /// <summary>An option index; a change (with options present) raises onValueChanged.</summary>
-        public int value
-        {
-            get { return m_Value; }
-            set
-            {
-                if (value == m_Value || m_Options.Count == 0)
-                {
-                    return;
-                }
-                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
-                m_OnValueChanged.Invoke(m_Value);
-            }
-        }
-
-        public void AddOptions(List<string> options)
-        {
-            foreach (string o in options)
-            {
-                m_Options.Add(new OptionData(o));
-            }
-        }
-
-        public void ClearOptions()
-        {
-            m_Options.Clear();
-            m_Value = 0;
-        }
-
-        public void RefreshShownValue()
-        {
-        }
     }
 
     [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour
     {
-        [SerializeField] TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
-
-        public TextAnchor childAlignment
-        {
-            get { return m_ChildAlignment; }
-            set { m_ChildAlignment = value; }
-        }
     }
 
     public class GridLayoutGroup : LayoutGroup
@@ -355,7 +202,6 @@ namespace UnityEngine.UI
         {
             Flexible = 0,
             FixedColumnCount = 1,
-            FixedRowCount = 2,
         }
 
         [SerializeField] Vector2 m_CellSize = new Vector2(100f, 100f);
@@ -399,25 +245,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
     public static class LayoutUtility
     {
         /// <summary>The rect's current height (no layout is computed).</summary>
         public static float GetPreferredHeight(RectTransform rect)
         {
             return rect.rect.height;
-        }
-
-        public static float GetPreferredWidth(RectTransform rect)
-        {
-            return rect.rect.width;
         }
     }
 }
