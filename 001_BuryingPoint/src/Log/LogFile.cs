@@ -46,7 +46,11 @@ namespace BuryingPoint.Log
 
         private void Write(string content)
         {
-            File.AppendAllText(outPath, content);
+            // The socket threads log at the same time; the file takes one writer at a time.
+            lock (m_lock)
+            {
+                File.AppendAllText(outPath, content);
+            }
         }
 
     }

@@ -7,8 +7,6 @@ namespace BuryingPoint.Log
     /// </summary>
     public sealed class LogFileLogger : ILogger
     {
-        private static readonly object m_lock = new object();
-
         public EM_LOG_LEVEL Level = EM_LOG_LEVEL.INFO;
 
         public void Verbose(string content, params object[] args) { write(EM_LOG_LEVEL.VERBOSE, LogType.Log, content, args); }
@@ -32,11 +30,7 @@ namespace BuryingPoint.Log
             {
                 msg += " " + exp;
             }
-            // The socket threads log at the same time; the file takes one writer at a time.
-            lock (m_lock)
-            {
-                LogFile.Instance.Log(msg, logType);
-            }
+            LogFile.Instance.Log(msg, logType);
         }
     }
 }

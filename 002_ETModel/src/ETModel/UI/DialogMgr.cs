@@ -18,18 +18,7 @@ namespace ETModel
 		/// </summary>
 		public static UIConfirmComponent ShowConfirmViewTwoBtn(string content, Action rightAction, Action leftAction, string title = "", string leftBtnDes = "", string rightBtnDes = "", bool canResponseKey = true, bool closeViewBeforeHandler = true, TextAnchor anchor = TextAnchor.MiddleCenter)
 		{
-			UIConfirmComponent.FelxibleButtonInfo leftBtn = new UIConfirmComponent.FelxibleButtonInfo();
-			leftBtn.Init();
-			leftBtn.BtnDes = leftBtnDes;
-			leftBtn.Handler = leftAction;
-
-			UIConfirmComponent.FelxibleButtonInfo rightBtn = new UIConfirmComponent.FelxibleButtonInfo();
-			rightBtn.Init();
-			rightBtn.BtnDes = rightBtnDes;
-			rightBtn.Handler = rightAction;
-			rightBtn.CloseViewBeforeHandler = closeViewBeforeHandler;
-
-			return ShowConfirmView(content, UIConfirmComponent.ViewType.TwoBtn, leftBtn, rightBtn, title, canResponseKey, anchor);
+			return ShowConfirmView(content, UIConfirmComponent.ViewType.TwoBtn, Button(leftBtnDes, leftAction, true), Button(rightBtnDes, rightAction, closeViewBeforeHandler), title, canResponseKey, anchor);
 		}
 
 		/// <summary>
@@ -37,14 +26,7 @@ namespace ETModel
 		/// </summary>
 		public static UIConfirmComponent ShowConfirmViewOneBtn(string content, Action action)
 		{
-			UIConfirmComponent.FelxibleButtonInfo leftBtn = new UIConfirmComponent.FelxibleButtonInfo();
-			leftBtn.Init();
-
-			UIConfirmComponent.FelxibleButtonInfo rightBtn = new UIConfirmComponent.FelxibleButtonInfo();
-			rightBtn.Init();
-			rightBtn.Handler = action;
-
-			return ShowConfirmView(content, UIConfirmComponent.ViewType.OneBtn, leftBtn, rightBtn, "", true, TextAnchor.MiddleCenter);
+			return ShowConfirmView(content, UIConfirmComponent.ViewType.OneBtn, Button(null, null, true), Button(null, action, true), "", true, TextAnchor.MiddleCenter);
 		}
 
 		/// <summary>
@@ -59,16 +41,7 @@ namespace ETModel
 			string content = HelperConfig.Get("http_error_" + (int)info.Result, code);
 			Log.Info($"DialogMgr|ShowHttpError|{info}");
 
-			UIConfirmComponent.FelxibleButtonInfo leftBtn = new UIConfirmComponent.FelxibleButtonInfo();
-			leftBtn.Init();
-
-			UIConfirmComponent.FelxibleButtonInfo rightBtn = new UIConfirmComponent.FelxibleButtonInfo();
-			rightBtn.Init();
-			rightBtn.BtnDes = btnDes;
-			rightBtn.Handler = action;
-			rightBtn.CloseViewBeforeHandler = closeViewBeforeHandler;
-
-			return ShowConfirmView(content, UIConfirmComponent.ViewType.OneBtn, leftBtn, rightBtn, "", true, TextAnchor.MiddleCenter);
+			return ShowConfirmView(content, UIConfirmComponent.ViewType.OneBtn, Button(null, null, true), Button(btnDes, action, closeViewBeforeHandler), "", true, TextAnchor.MiddleCenter);
 		}
 
 		/// <summary>
@@ -85,6 +58,20 @@ namespace ETModel
 
 			ui.GetComponent<UIConfirmComponent>()?.OnActive(false);
 			ui.GameObject.SetActive(false);
+		}
+
+		/// <summary>
+		/// A button as Init leaves it, with its text, handler and whether the dialog closes before
+		/// the handler runs.
+		/// </summary>
+		private static UIConfirmComponent.FelxibleButtonInfo Button(string btnDes, Action handler, bool closeViewBeforeHandler)
+		{
+			UIConfirmComponent.FelxibleButtonInfo button = new UIConfirmComponent.FelxibleButtonInfo();
+			button.Init();
+			button.BtnDes = btnDes;
+			button.Handler = handler;
+			button.CloseViewBeforeHandler = closeViewBeforeHandler;
+			return button;
 		}
 
 		/// <summary>
