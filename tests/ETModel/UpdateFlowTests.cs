@@ -121,12 +121,20 @@ namespace Tests.ETModel
             }
         }
 
-        [Fact]
-        public void E4_FirstLaunchUnpacksTheZipThenUpdates()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void E4_FirstLaunchOrNewAppUnpacksTheZipThenUpdates(bool newApp)
         {
             ClearAnalytics();
             using (Host host = new Host())
             {
+                if (newApp)
+                {
+                    // Launched before under an older build: its saved AppVersion is below 100.
+                    PlayerPrefs.SetInt("FullSpeed", 1);
+                    HelperJson.SaveEncyptJson(new VersionInfo { Version = "0.9", AppVersion = 90 }, Local("Version.json"));
+                }
                 host.MakeScene();
                 GameObject compress = GameObject.Find("CompressObj");
                 Text down = compress.transform.Find("Download/Text_down").GetComponent<Text>();
@@ -156,6 +164,8 @@ namespace Tests.ETModel
                 Assert.False(File.Exists(Local("game/old.assetbundle")));
                 Assert.Equal(1, Asked(host, "code/code.lua"));
                 AssertLuaLoaded();
+                // Saved at the build's version: the next start does not unpack again.
+                Assert.Equal(100, VersionManager.Instance.LoadLocalVersionInfo(Local("Version.json"), false).AppVersion);
             }
         }
 

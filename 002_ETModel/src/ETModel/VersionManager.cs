@@ -185,7 +185,8 @@ namespace ETModel
 		[LuaInterface.NoToLuaAttribute]
         public VersionInfo LoadLocalVersionInfo(string fileFullPath, bool refreshVersionCode = true)
         {
-            // The saved info is kept only when its AppVersion equals the installed version code.
+            // The saved info is kept when its AppVersion equals the installed version code, or is
+            // lower and refreshVersionCode is false, so that an app update shows as overdue.
             // Otherwise a fresh info holding just the current AppVersion replaces it. Version is
             // always reset to Application.version and the file rewritten. A missing or empty file
             // is seeded with the defaults. Any exception is swallowed and the defaults are
@@ -214,7 +215,7 @@ namespace ETModel
                         {
                             defaultVersionInfo.AppVersion = versionCode;
                         }
-                        else if (versionCode == configVersionInfo.AppVersion)
+                        else if (versionCode >= configVersionInfo.AppVersion)
                         {
                             defaultVersionInfo = configVersionInfo;
                         }
