@@ -157,8 +157,10 @@ namespace Tests.ETModel
             Assert.Null(Panel("Panel_Downloading"));
         }
 
-        [Fact]
-        public void Xiaomi_OnMobileData_OverTheFlowLimit_AsksBeforeDownloading()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Xiaomi_OnMobileData_OverTheFlowLimit_AsksBeforeDownloading(bool firstLaunch)
         {
             string official = Path.Combine(Host.Root, "cdn/android/official");
             foreach (string file in Directory.GetFiles(official, "*", SearchOption.AllDirectories))
@@ -169,18 +171,41 @@ namespace Tests.ETModel
             }
             string info = Path.Combine(Host.Root, "Resources/Config/InfoConfig.json");
             File.WriteAllText(info, File.ReadAllText(info).Replace("\"official\"", "\"xiaomi\"").Replace("52428800", "10"));
-            PlayerPrefs.SetInt("FullSpeed", 1);
+            if (!firstLaunch)
+            {
+                PlayerPrefs.SetInt("FullSpeed", 1);
+            }
             Player.Reachability = NetworkReachability.ReachableViaCarrierDataNetwork;
 
             Start();
             Assert.True(Host.RunUntil(Shown, 10));
+            Host.RunUntil(() => false, 0.3f);
             Assert.Equal("当前使用移动数据网络，更新资源会消耗流量，是否继续下载？", Content());
             Assert.True(Asked("xiaomi/100/game/game.json") > 0);
             Assert.Equal(0, Asked("ui_main.assetbundle"));
 
             Press("Button_Right");
-            Assert.True(Host.RunUntil(() => Asked("xiaomi/100/common/ui_main.assetbundle") > 0, 10));
+            Assert.True(Host.RunUntil(() => Lunity.LuaManager.Instance != null, 10));
+            Assert.Equal(1, Asked("xiaomi/100/common/ui_main.assetbundle"));
             Assert.False(Player.QuitRequested);
+        }
+
+        [Fact]
+        public void E7_FirstLaunch_FailedDownloadShowsItsOwnDialog_RetryRecovers()
+        {
+            string code = Path.Combine(Host.Root, "cdn/android/official/100/code/code.lua");
+            File.Move(code, code + ".away");
+            Start();
+            Assert.True(Host.RunUntil(Shown, 10));
+            Host.RunUntil(() => false, 0.3f);
+            Assert.Equal("资源不存在（210006_404），请稍后再试。", Content());
+
+            // Back on the CDN: the retry (what the retry buttons run) downloads it and loads Lua.
+            File.Move(code + ".away", code);
+            DialogMgr.HideConfirmPanel();
+            Init.Instance.DownloadResAndInit();
+            Assert.True(Host.RunUntil(() => Lunity.LuaManager.Instance != null, 10));
+            Assert.False(Shown());
         }
 
         [Fact]

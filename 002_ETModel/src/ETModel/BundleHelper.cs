@@ -112,7 +112,7 @@ namespace ETModel
         /// <summary>
         /// This is async void, so callers cannot await it or observe its result. Unlike
         /// DownloadBundle, it does no network or version checks. DownloadResBundle catches its own
-        /// exceptions; this try covers only LoadConfig and the failure prompt.
+        /// exceptions and shows its own dialogs; this try covers only LoadConfig.
         /// </summary>
         public static async void DownLoadAssetBundle()
         {
@@ -126,10 +126,6 @@ namespace ETModel
                 if (ret)
                 {
                     Init.Instance.LoadConfig();
-                }
-                else
-                {
-                    Game.EventSystem.Run("ShowConfirmView2", "DownloadResAndInitExp", "下载资源失败");
                 }
             }
             catch (Exception exception)
@@ -272,6 +268,8 @@ namespace ETModel
                         throw new Exception("BundleDownloaderComponent is null");
                     }
 
+                    // A retry reuses the component: the last run's queue is dropped first.
+                    downloadCmp.ClearRBundle();
                     // A failed resource-version request is reported and returns false without
                     // downloading anything.
                     WebRequestResponse ret = await downloadCmp.StartResVersionAsync();
