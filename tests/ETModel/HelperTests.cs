@@ -283,6 +283,11 @@ namespace Tests.ETModel
 			// An empty save leaves the stored list as it was.
 			PlayerPrefsHelper.SaveStringArrayToPlayerPrefs("list");
 			Assert.Equal(new[] { "a", "c" }, PlayerPrefsHelper.GetStringArrayFromPlayerPrefs("list"));
+			// A key never set reads as an empty list.
+			Assert.False(PlayerPrefsHelper.IsContainsValueFromPlayerPrefs("new", ""));
+			PlayerPrefsHelper.AddStringToPlayerPrefs("new", "r1");
+			PlayerPrefsHelper.AddStringToPlayerPrefs("new", "r2");
+			Assert.Equal(new[] { "r1", "r2" }, PlayerPrefsHelper.GetStringListFromPlayerPrefs("new"));
 		}
 
 		[Fact]

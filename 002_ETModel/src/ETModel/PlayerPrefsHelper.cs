@@ -44,7 +44,8 @@ namespace ETModel
 			if( string.IsNullOrEmpty(key) )
 				return null;
 
-			return ObscuredPrefs.GetString (key).Split (new char[]{ ',' });
+			string value = ObscuredPrefs.GetString (key);
+			return value.Length == 0 ? new string[0] : value.Split (new char[]{ ',' });
 		}
 
 		/// <summary>
@@ -54,7 +55,7 @@ namespace ETModel
 			if (string.IsNullOrEmpty(key))
 				return false;
 			
-			string[] queue = ObscuredPrefs.GetString (key).Split (new char[] { ',' });
+			string[] queue = GetStringArrayFromPlayerPrefs (key);
 			foreach (var item in queue) {
 				if( item.CompareTo(value) == 0	)
 					return true;
