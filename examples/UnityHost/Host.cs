@@ -161,6 +161,7 @@ namespace UnityHost
 			SynchronizationContext.SetSynchronizationContext(context);
 			Cdn.Dispose();
 			Collector?.Dispose();
+			Directory.Delete(Root, true);
 		}
 	}
 }

@@ -4,16 +4,12 @@
 /// <summary>Where UniWebViewLogger sends a message that passes its level.</summary>
 public interface IUniWebViewLogger
 {
-    void Log(UniWebViewLogger.Level level, string message);
 }
 
 public class UniWebViewLogger
 {
     public enum Level
     {
-        Verbose = 0,
-        Debug = 10,
-        Info = 20,
         Critical = 80
     }
 

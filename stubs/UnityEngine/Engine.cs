@@ -17,7 +17,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
-        static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_Methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         internal static int MainThreadId = Thread.CurrentThread.ManagedThreadId;
@@ -292,7 +291,6 @@ namespace UnityEngine
             }
             Time.Advance(deltaTime);
             Input.BeginFrame();
-            DispatchOperations();
             MainContext.Run();
 
             bool started = true;
@@ -530,36 +528,6 @@ namespace UnityEngine
             }
         }
 
-        // ---- background operations ----
-
-        internal static void TrackOperation(AsyncOperation op)
-        {
-            lock (s_Operations)
-            {
-                s_Operations.Add(op);
-            }
-        }
-
-        static void DispatchOperations()
-        {
-            List<AsyncOperation> done = new List<AsyncOperation>();
-            lock (s_Operations)
-            {
-                for (int i = s_Operations.Count - 1; i >= 0; i--)
-                {
-                    if (s_Operations[i].isDone)
-                    {
-                        done.Insert(0, s_Operations[i]);
-                        s_Operations.RemoveAt(i);
-                    }
-                }
-            }
-            foreach (AsyncOperation op in done)
-            {
-                op.Dispatch();
-            }
-        }
-
         // ---- destruction ----
 
         internal static void Destroy(Object obj, float delay)
@@ -685,12 +653,12 @@ namespace UnityEngine
             c.m_Destroyed = true;
         }
 
-        /// <summary>Destroys every object that is not kept across scene loads (all of them when all is true).</summary>
-        internal static void DestroyRoots(bool all)
+        /// <summary>Destroys every object in the scene.</summary>
+        internal static void DestroyRoots()
         {
             foreach (GameObject go in SceneObjects.ToArray())
             {
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null && (all || !go.m_DontDestroyOnLoad))
+                if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
                 {
                     DestroyNow(go);
                 }
@@ -702,16 +670,12 @@ namespace UnityEngine
             MainThreadId = Thread.CurrentThread.ManagedThreadId;
             MainContext.Clear();
             SynchronizationContext.SetSynchronizationContext(MainContext);
-            DestroyRoots(true);
+            DestroyRoots();
             SceneObjects.Clear();
             Behaviours.Clear();
             Coroutines.Clear();
             s_Invokes.Clear();
             s_DestroyQueue.Clear();
-            lock (s_Operations)
-            {
-                s_Operations.Clear();
-            }
         }
     }
 

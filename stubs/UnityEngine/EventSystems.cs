@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems: the pointer event data and handler interfaces
-// that UI scripts implement, UIBehaviour (the base of UI components) and EventSystem.current.
+// that UI scripts implement, and UIBehaviour (the base of UI components).
 // Nothing raycasts here: the host or a test calls the handlers with a PointerEventData.
 namespace UnityEngine.EventSystems
 {
@@ -22,21 +22,14 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
-    }
-
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
         public enum InputButton
         {
             Left = 0,
         }
 
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        public PointerEventData()
         {
             eligibleForClick = true;
         }
@@ -73,26 +66,6 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive()
         {
             return isActiveAndEnabled;
-        }
-    }
-
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current { get; set; }
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            current = this;
-        }
-
-        protected override void OnDisable()
-        {
-            if (current == this)
-            {
-                current = null;
-            }
-            base.OnDisable();
         }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_IsTemplate;
         internal bool m_InScene;
-        internal bool m_DontDestroyOnLoad;
 
         public GameObject(string name)
         {

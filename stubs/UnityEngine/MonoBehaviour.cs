@@ -77,71 +77,15 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         volatile bool m_IsDone;
-        internal bool m_Dispatched;
-        Action<AsyncOperation> m_Completed;
 
         public bool isDone
         {
             get { return m_IsDone; }
         }
 
-        /// <summary>Raised on the main thread (during Player.Frame) once the operation is done.</summary>
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                bool now;
-                lock (this)
-                {
-                    now = m_Dispatched;
-                    if (!now)
-                    {
-                        m_Completed += value;
-                    }
-                }
-                if (now)
-                {
-                    value(this);
-                }
-            }
-            remove
-            {
-                lock (this)
-                {
-                    m_Completed -= value;
-                }
-            }
-        }
-
         internal void MarkDone()
         {
             m_IsDone = true;
-        }
-
-        internal void Dispatch()
-        {
-            Action<AsyncOperation> handlers;
-            lock (this)
-            {
-                if (m_Dispatched)
-                {
-                    return;
-                }
-                m_Dispatched = true;
-                handlers = m_Completed;
-                m_Completed = null;
-            }
-            if (handlers != null)
-            {
-                try
-                {
-                    handlers(this);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
         }
     }
 }

@@ -103,23 +103,9 @@ namespace UnityEngine
             Engine.Destroy(obj, 0f);
         }
 
+        /// <summary>Nothing loads another scene here, so every object is kept already.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject;
-            if (ReferenceEquals(go, null) && target is Component)
-            {
-                go = ((Component)target).gameObject;
-            }
-            if (ReferenceEquals(go, null))
-            {
-                return;
-            }
-            if (go.m_Transform.m_Parent != null)
-            {
-                Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
-                return;
-            }
-            go.m_DontDestroyOnLoad = true;
         }
     }
 

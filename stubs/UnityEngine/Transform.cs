@@ -18,11 +18,6 @@ namespace UnityEngine
         {
         }
 
-        public Transform parent
-        {
-            get { return m_Parent; }
-            set { SetParent(value, true); }
-        }
 
         public int childCount
         {
@@ -59,7 +54,6 @@ namespace UnityEngine
             }
             Vector3 worldPosition = position;
             Vector3 worldScale = lossyScale;
-            bool keptAcrossLoads = root.m_GameObject.m_DontDestroyOnLoad;
             if (m_Parent != null)
             {
                 m_Parent.m_Children.Remove(this);
@@ -68,10 +62,6 @@ namespace UnityEngine
             if (p != null)
             {
                 p.m_Children.Add(this);
-            }
-            else
-            {
-                m_GameObject.m_DontDestroyOnLoad = keptAcrossLoads;
             }
             if (worldPositionStays)
             {
@@ -85,19 +75,6 @@ namespace UnityEngine
         static float Div(float a, float b)
         {
             return b == 0f ? 0f : a / b;
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t.m_Parent != null)
-                {
-                    t = t.m_Parent;
-                }
-                return t;
-            }
         }
 
         /// <summary>Finds a child by name or by a "a/b" path below this transform (inactive ones too).</summary>

@@ -344,7 +344,7 @@ namespace Tests.ETModel
             Assert.True(toggle.gameObject.activeSelf);
             Assert.False(toggle.isOn);
 
-            toggle.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            toggle.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
             Press("Button_Left");
             Assert.False(Shown());
             Assert.True(Host.RunUntil(() => Asked("common/common.json") > 0, 10));

@@ -193,7 +193,7 @@ namespace Tests.ETModel
                 l.onClick = click
                 clickReadBack = l.onClick == click");
             OnPressListener listener = button.GetComponent<OnPressListener>();
-            PointerEventData press = new PointerEventData(null);
+            PointerEventData press = new PointerEventData();
             listener.OnPointerDown(press);
             listener.OnPointerUp(press);
             listener.OnPointerClick(press);

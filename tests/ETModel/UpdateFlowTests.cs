@@ -61,8 +61,9 @@ namespace Tests.ETModel
             Assert.True(Reported("start_load_lua"));
         }
 
+        /// <summary>The example's run also shows quit (E13): it quits once the Lua entry ran.</summary>
         [Fact]
-        public void E1_StartUpRunsTheFlowToTheLuaEntry()
+        public void E1_StartUpRunsTheFlowToTheLuaEntry_E13_QuitRecordsAndClosesTheSocket()
         {
             int exitCode;
             string output = TestLog.RunExample("UnityHost.exe", out exitCode);
@@ -74,6 +75,15 @@ namespace Tests.ETModel
             Assert.Contains("clientVersion=1.0.0.5.3.2.1", output);
             Assert.Contains("the Lua entry ran", output);
             Assert.Equal(0, exitCode);
+
+            int quit = output.IndexOf("Init| OnApplicationQuit");
+            Assert.True(quit > 0);
+            Assert.Contains("[TalkingDataGA] OnEvent application_quit", output.Substring(quit));
+            Assert.Contains("event eventId=application_quit", output.Substring(quit));
+            Assert.Contains("全部关闭", output.Substring(quit));
+            // Destroying Init (the host's reset) finds the socket closed and ends TalkingData.
+            string destroy = output.Substring(output.IndexOf("[TalkingDataGA] OnEvent application_destroy"));
+            Assert.Contains("[TalkingDataGA] OnEnd", destroy);
         }
 
         [Fact]

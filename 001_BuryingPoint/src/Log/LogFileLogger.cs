@@ -3,11 +3,11 @@ using System;
 namespace BuryingPoint.Log
 {
     /// <summary>
-    /// The default Common.Log: writes each message at or above Level through LogFile.
+    /// The default Common.Log: writes each message at or above Threshold through LogFile.
     /// </summary>
     public sealed class LogFileLogger : ILogger
     {
-        public EM_LOG_LEVEL Level = EM_LOG_LEVEL.INFO;
+        private const EM_LOG_LEVEL Threshold = EM_LOG_LEVEL.INFO;
 
         public void Verbose(string content, params object[] args) { write(EM_LOG_LEVEL.VERBOSE, LogType.Log, content, args); }
         public void Info(string content, params object[] args) { write(EM_LOG_LEVEL.INFO, LogType.Log, content, args); }
@@ -21,7 +21,7 @@ namespace BuryingPoint.Log
 
         private void write(EM_LOG_LEVEL level, LogType logType, string content, object[] args, Exception exp = null)
         {
-            if (level < Level)
+            if (level < Threshold)
             {
                 return;
             }

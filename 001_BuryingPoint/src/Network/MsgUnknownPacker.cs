@@ -99,20 +99,14 @@ namespace BuryingPoint.Network
         protected void unpackField(ref byte value) { value = (byte)get(1); }
         protected void unpackField(ref short value) { value = (short)get(2); }
         protected void unpackField(ref ushort value) { value = (ushort)get(2); }
-        protected void unpackField(ref int value) { value = (int)get(4); }
-        protected void unpackField(ref uint value) { value = (uint)get(4); }
 
         /// <summary>
-        /// Fills the array element by element; with lenFirst a one-byte count comes first (as in
-        /// Utils.CreateByteArray) and at most that many elements are read. Returns the count read.
+        /// Fills the whole array element by element and returns the count read. Every caller
+        /// passes lenFirst false (no count before the elements).
         /// </summary>
         protected int unpackField<T>(T[] ary, bool lenFirst)
         {
             int count = ary.Length;
-            if (lenFirst)
-            {
-                count = Math.Min(count, (int)get(1));
-            }
             int size = Utils.sizeOf<T>();
             for (int i = 0; i < count; ++i)
             {

@@ -6,7 +6,5 @@ namespace ETModel
 	public enum EM_HttpResult
 	{
 		Success,
-		Fail,
-		TimeOut,
 	}
 }

@@ -198,16 +198,6 @@ namespace ETModel.Third
 		private static readonly TimerQueue s_Queue = new TimerQueue();
 		private static long s_Ticks;
 
-		public static uint AddTimer(long ticks, Action action)
-		{
-			return s_Queue.Add(s_Ticks + ticks, action);
-		}
-
-		public static void DelTimer(uint id)
-		{
-			s_Queue.Remove(id);
-		}
-
 		public static void Tick()
 		{
 			s_Queue.Run(++s_Ticks);
