@@ -448,10 +448,12 @@ namespace BuryingPoint
                         return 1;
                     case "Int16": case "UInt16": //2
                         return 2;
-                    case "Int32": case "UInt32": //4
+                    case "Int32": case "UInt32": case "Single": //4
                         return 4;
+                    case "Int64": case "UInt64": case "Double": //8
+                        return 8;
                     default:
-                        // Other system value types, including 64-bit ones, fall back to 1.
+                        // Other system value types fall back to 1.
                         return 1;
                 }
             }
@@ -470,9 +472,9 @@ namespace BuryingPoint
         {
             if (obj is ValueType)
             {
-                // For a boxed value, T is object, which is not a value type, so this goes to
-                // SizeOfStruct(typeof(object)) and returns 0.
-                return Utils.sizeOf<object>(obj);
+                // A boxed value is sized as its own type: sizeOf<T> made for obj.GetType().
+                return (int)typeof(Utils).GetMethod("sizeOf", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static, null, Type.EmptyTypes, null)
+                    .MakeGenericMethod(obj.GetType()).Invoke(null, null);
             }
             return SizeOfStruct(obj.GetType());
         }
@@ -548,9 +550,8 @@ namespace BuryingPoint
                 int size = CalculateEnumSize(_Type);
                 byte[] bytes= new byte[size];
 
-                // The unboxing cast to int works only for enums backed by int; other backing types
-                // throw here.
-                int value = (int)obj;
+                // Converted, not unboxed, so enums backed by byte or short work as well as int.
+                int value = Convert.ToInt32(obj);
 
                 for (int i = 0; i < size; ++i)
                 {
@@ -715,9 +716,11 @@ namespace BuryingPoint
                 sb.Append(string.Format(format, pair.Key, pair.Value));
             }
 
-            // Drops the trailing ", "; on an empty dictionary this removes the "{" and the last
-            // character of the count prefix.
-            sb.Remove(sb.ToString().Length - 2, 2);
+            // Drops the trailing ", "; an empty dictionary has none.
+            if (len > 0)
+            {
+                sb.Remove(sb.ToString().Length - 2, 2);
+            }
 
             sb.Append("}");
 
@@ -767,9 +770,10 @@ namespace BuryingPoint
         /// <returns></returns>
         public static string GetSubStringWithDot(string src, int cnt = 16, bool addDot = true)
         {
-            // The cut keeps cnt - 3 characters so that with the "..." the result is cnt long, e.g.
-            // 20 characters at cnt 16 give 13 plus "...".
-            if (src.Length <= cnt - 3)
+            // A string of up to cnt characters is kept whole. A longer one keeps cnt - 3
+            // characters so that with the "..." the result is cnt long, e.g. 20 characters at
+            // cnt 16 give 13 plus "...".
+            if (src.Length <= cnt)
             {
                 return src;
             }

@@ -17,7 +17,14 @@ namespace Tests.BuryingPoint
             byte[] expected = new byte[] { 32, 0 }.Concat(Enumerable.Repeat((byte)'e', 32))
                 .Concat(new byte[] { 2, 1, 4, 3, 2, 1, 1, 0, (byte)'m', 0, 0, 0, 0, 0, 0, 0, 0, 2, 0, 0xBA, 0xBA }).ToArray();
             Assert.Equal(expected, body);
+
+            // Enums pack as their backing type, little-endian.
+            Assert.Equal(new byte[] { 0x81 }, Utils.StructToBytes(ByteBacked.Value));
+            Assert.Equal(new byte[] { 3, 2 }, Utils.StructToBytes(ShortBacked.Value));
         }
+
+        private enum ByteBacked : byte { Value = 0x81 }
+        private enum ShortBacked : short { Value = 0x0203 }
 
         private static byte[] Answer(byte sub, string json)
         {

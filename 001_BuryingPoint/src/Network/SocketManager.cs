@@ -239,8 +239,9 @@ namespace BuryingPoint.Network
                 catch (SocketException ex)
                 {
                     Common.Log.Exception(">>SocketException(thread[{0}]), stage = {1}: ", ex, Thread.CurrentThread.ManagedThreadId, this.stage);
-                    // Dropping the socket makes the next attempt create a fresh one rather than
-                    // reuse a failed one.
+                    // Closing and dropping the socket makes the next attempt create a fresh one
+                    // rather than reuse a failed one.
+                    m_socket?.Close();
                     m_socket = null;
                     switch (this.stage)
                     {
@@ -258,6 +259,7 @@ namespace BuryingPoint.Network
                 catch (Exception ex)
                 {
                     Common.Log.Exception(">>Exception(thread[{0}]), stage = {1}: ", ex, Thread.CurrentThread.ManagedThreadId, this.stage);
+                    m_socket?.Close();
                     m_socket = null;
 
                     mOnConnectReturn(this.stage);
@@ -530,11 +532,15 @@ namespace BuryingPoint.Network
 
                 lock (this)
                 {
-                    if (m_socket != null && m_socket.Connected)
+                    if (m_socket != null)
                     {
                         try
                         {
-                            m_socket.Shutdown(SocketShutdown.Both);
+                            // A socket that is not connected (yet, or any more) is only closed.
+                            if (m_socket.Connected)
+                            {
+                                m_socket.Shutdown(SocketShutdown.Both);
+                            }
                             m_socket.Close(50);
                         }
                         catch (Exception exp)
