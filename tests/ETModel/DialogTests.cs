@@ -129,6 +129,20 @@ namespace Tests.ETModel
             Assert.True(Host.RunUntil(() => !Shown(), 5));
             Assert.Equal(1, left);
             Assert.Equal(0, right);
+
+            // A right click ends the timeout: the left choice does not follow it.
+            rightBtn.Handler = () => right++;
+            confirm.SetView("timed", UIConfirmComponent.ViewType.TwoBtn, leftBtn, rightBtn, "", true, TextAnchor.MiddleCenter, 0.3f);
+            Press("Button_Right");
+            Host.RunUntil(() => false, 1f);
+            Assert.Equal(new[] { 1, 1 }, new[] { left, right });
+
+            // A left handler that shows the dialog again keeps the new dialog's left handler.
+            DialogMgr.ShowConfirmViewTwoBtn("first", () => { }, () => DialogMgr.ShowConfirmViewTwoBtn("second", () => { }, () => left++));
+            Press("Button_Left");
+            Assert.Equal("second", Content());
+            Press("Button_Left");
+            Assert.Equal(2, left);
         }
 
         [Fact]

@@ -65,6 +65,13 @@ namespace Tests.ETModel
 			model.RunAsync(o => model.SubmitTaskToMainThread(p => got.Add(p), 0, o), "pooled");
 			Assert.True(TestLog.WaitFor(() => { model.RunCallBackOnMainThread(); return got.Count == 2; }));
 			Assert.Equal(new object[] { "null", "pooled" }, got);
+
+			// A throwing callback does not stop the rest of its batch.
+			bool after = false;
+			model.SubmitTaskToMainThread(() => { throw new InvalidOperationException("thrown on purpose"); });
+			model.SubmitTaskToMainThread(() => after = true);
+			model.RunCallBackOnMainThread();
+			Assert.True(after);
 		}
 
 		[Fact]
@@ -93,13 +100,24 @@ namespace Tests.ETModel
 			Frames(0.2f);
 			Assert.Equal(1, released);
 
+			// Paused past the clip's length, it keeps its clip and ends after it resumes.
+			audio.Play("click", clip, SoundType.Effect);
+			Frames(0.2f);
+			Assert.True(audio.Pause("click"));
+			Frames(0.6f);
+			Assert.Equal(1, released);
+			Assert.True(audio.UnPause("click"));
+			Frames(0.5f);
+			Assert.Equal(2, released);
+			Assert.Null(audio.AudioSource.clip);
+
 			// Stop by name releases; a looping sound is not timed out, and a plain Stop does not release.
 			audio.Play("click", clip, SoundType.Effect);
 			Assert.True(audio.Stop("click") && !audio.Stop("other"));
 			audio.Play("loop", AudioClip.Create("loop", 4410, 1, 44100, false), SoundType.Music, 1, true);
 			Frames(0.4f);
 			Assert.True(audio.AudioSource.isPlaying && audio.Stop());
-			Assert.Equal(2, released);
+			Assert.Equal(3, released);
 		}
 
 		[Fact]
@@ -280,9 +298,10 @@ namespace Tests.ETModel
 			Assert.True(PlayerPrefsHelper.IsContainsValueFromPlayerPrefs("list", "c"));
 			Assert.False(PlayerPrefsHelper.IsContainsValueFromPlayerPrefs("list", "b"));
 			Assert.Null(PlayerPrefsHelper.GetStringArrayFromPlayerPrefs(""));
-			// An empty save leaves the stored list as it was.
-			PlayerPrefsHelper.SaveStringArrayToPlayerPrefs("list");
-			Assert.Equal(new[] { "a", "c" }, PlayerPrefsHelper.GetStringArrayFromPlayerPrefs("list"));
+			// Removing the last item leaves an empty list.
+			PlayerPrefsHelper.RemoveStringFromPlayerPrefs("list", "a");
+			PlayerPrefsHelper.RemoveStringFromPlayerPrefs("list", "c");
+			Assert.Empty(PlayerPrefsHelper.GetStringArrayFromPlayerPrefs("list"));
 			// A key never set reads as an empty list.
 			Assert.False(PlayerPrefsHelper.IsContainsValueFromPlayerPrefs("new", ""));
 			PlayerPrefsHelper.AddStringToPlayerPrefs("new", "r1");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Eldeto.Util;
 using ETModel;
 using UnityEngine;
@@ -179,17 +180,49 @@ namespace Tests.ETModel
             }
         }
 
+        /// <summary>
+        /// Offline at start: Init stops at its no-network dialog, before any download; then the
+        /// network comes back.
+        /// </summary>
+        private static void StartOfflineThenConnect(Host host)
+        {
+            UnityEngine.Player.Reachability = NetworkReachability.NotReachable;
+            host.MakeScene();
+            host.StartInit();
+            Assert.True(Host.RunUntil(() => Init.Instance != null));
+            UnityEngine.Player.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+
+        /// <summary>
+        /// The streaming-asset step, run again once online, reports its success; a subfolder that
+        /// cannot be copied (a file stands where it goes) fails CopyDir as a top-level file does.
+        /// </summary>
+        [Fact]
+        public async Task E4_StreamAssetStepReportsSuccess_CopyDirFailsOnASubfolderFile()
+        {
+            using (Host host = new Host())
+            {
+                StartOfflineThenConnect(host);
+                Task<bool> step = BundleHelper.DownloadStreamAssetBundle();
+                Assert.True(Host.RunUntil(() => step.IsCompleted));
+                Assert.True(step.Result);
+                Assert.True(Host.RunUntil(() => Lunity.LuaManager.Instance != null));
+
+                string from = Path.Combine(Host.Root, "from"), to = Path.Combine(Host.Root, "to");
+                Directory.CreateDirectory(Path.Combine(from, "sub"));
+                File.WriteAllText(Path.Combine(from, "sub/a.txt"), "a");
+                Directory.CreateDirectory(to);
+                File.WriteAllText(Path.Combine(to, "sub"), "a file");
+                await Assert.ThrowsAnyAsync<Exception>(() => BundleHelper.CopyDir(from, to));
+            }
+        }
+
         [Fact]
         public void E9_CodeFileIsDownloadedOnlyWhenItsMd5Differs()
         {
             using (Host host = new Host())
             {
-                // Offline at start: Init stops at its no-network dialog, before any download.
-                UnityEngine.Player.Reachability = NetworkReachability.NotReachable;
-                host.MakeScene();
-                host.StartInit();
-                Assert.True(Host.RunUntil(() => Init.Instance != null));
-                UnityEngine.Player.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+                StartOfflineThenConnect(host);
                 host.Cdn.Delay = 100;
 
                 bool panel = false;

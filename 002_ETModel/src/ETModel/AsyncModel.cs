@@ -138,13 +138,21 @@ namespace ETModel
 				QueueItem action = m_CurrentActions[i];
 	
 				// The action's own type picks the call, so an Action<object> may take a null para.
-				if (action.action is Action<object>)
+				// A throwing callback is logged and the rest of the batch still runs.
+				try
 				{
-					((Action<object>)(action.action))(action.para);
+					if (action.action is Action<object>)
+					{
+						((Action<object>)(action.action))(action.para);
+					}
+					else
+					{
+						((Action)(action.action))();
+					}
 				}
-				else
+				catch (Exception e)
 				{
-					((Action)(action.action))();
+					Log.Exp("RunCallBackOnMainThread exp:", e);
 				}
 			}
 
@@ -173,13 +181,20 @@ namespace ETModel
 			for (int i = 0; i < m_CurrentDelayed.Count; i++)
 			{
 				DelayedQueueItem delayedItem = m_CurrentDelayed[i];
-				if (delayedItem.action is Action<object>)
+				try
 				{
-					((Action<object>)delayedItem.action)(delayedItem.para);
+					if (delayedItem.action is Action<object>)
+					{
+						((Action<object>)delayedItem.action)(delayedItem.para);
+					}
+					else
+					{
+						((Action)(delayedItem.action))();
+					}
 				}
-				else
+				catch (Exception e)
 				{
-					((Action)(delayedItem.action))();
+					Log.Exp("RunCallBackOnMainThread delayed exp:", e);
 				}
 			}
 		}
@@ -240,6 +255,8 @@ namespace ETModel
 	{
 		public AudioSource AudioSource;
 		private float duration = 0f;
+		// Set by Pause and cleared by UnPause and the plays: a paused sound has not finished.
+		private bool paused = false;
 		public string AudioName;
 		public SoundType SoundsType;
 		public System.Action ReleaseAction;
@@ -296,6 +313,7 @@ namespace ETModel
 			AudioSource.priority = 255;
 			AudioSource.volume = volume;
 			AudioSource.Play();
+			paused = false;
 			duration = AudioSource.clip.length;
 			if (!AudioSource.loop)
 			{
@@ -309,6 +327,11 @@ namespace ETModel
 		IEnumerator DelayRelease(float time)
 		{
 			yield return new WaitForSeconds(time);
+			// A sound paused or still playing then is waited out until it has really stopped.
+			while (AudioSource.clip != null && (paused || AudioSource.isPlaying))
+			{
+				yield return null;
+			}
 
 			if (AudioSource.clip != null && !AudioSource.isPlaying)
 			{
@@ -372,6 +395,7 @@ namespace ETModel
 			if (AudioSource.clip != null && AudioSource.clip.name == audioName && AudioSource.isPlaying)
 			{
 				AudioSource.Pause();
+				paused = true;
 				return true;
 			}
 
@@ -388,6 +412,7 @@ namespace ETModel
 			if (AudioSource.clip != null && AudioSource.clip.name == audioName && !AudioSource.isPlaying)
 			{
 				AudioSource.UnPause();
+				paused = false;
 				return true;
 			}
 
@@ -404,11 +429,13 @@ namespace ETModel
 			if (pause && AudioSource.isPlaying)
 			{
 				AudioSource.Pause();
+				paused = true;
 				return true;
 			}
 			else if (!pause && !AudioSource.isPlaying)
 			{
 				AudioSource.UnPause();
+				paused = false;
 				return true;
 			}
 
@@ -439,6 +466,9 @@ namespace ETModel
 				AudioSource.volume = Singleton<AudioManager>.Instance.BgMusicVolume;
 
 				AudioSource.Play();
+				paused = false;
+				// The replay is timed from its own start.
+				duration = AudioSource.clip.length;
 				return true;
 			}
 			return false;

@@ -163,7 +163,7 @@ namespace ETModel
                     result = await webRequestAsyncCommon.DownloadAsync(downloadUrl);
                     if (!result.success)
                     {
-                        result.extendCode = 210003L;
+                        result.extendCode = 210002L;
                         return result;
                     }
 
@@ -273,7 +273,7 @@ namespace ETModel
             {
                 string subDir = Path.GetFileName(fromSubDir);
                 string toSubDir = Path.Combine(toDir, subDir);
-                CopyDir(fromSubDir, toSubDir);
+                await CopyDir(fromSubDir, toSubDir);
             }
             Log.Error("把StreamAsset资源拷贝到永久性目录下 007");
             return true;
@@ -771,8 +771,11 @@ namespace ETModel
                     return false;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Log.Exp("DownloadAppAsync exp:", e);
+                webRequestResponse2.success = false;
+                webRequestResponse2.error = e.Message;
             }
 
             this.DownloadingBundleInfo = null;

@@ -203,7 +203,7 @@ namespace ETModel
                     return false;
                 }
 
-                return false;
+                return true;
             }
 
             return true;
@@ -245,7 +245,7 @@ namespace ETModel
             {
                 string dirName = Path.GetFileName(fromDirName);
                 string toDirName = Path.Combine(toDir, dirName);
-                CopyDir(fromDirName, toDirName);
+                await CopyDir(fromDirName, toDirName);
             }
 
             Log.Error("把StreamAsset资源拷贝到永久性目录下 007");

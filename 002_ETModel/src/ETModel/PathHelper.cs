@@ -111,7 +111,7 @@ namespace ETModel
                 return PlatformWin;
             } else if (Application.platform == RuntimePlatform.OSXPlayer ||
                Application.platform == RuntimePlatform.OSXEditor) {
-                return PlatformWin;
+                return PlatformOSX;
             } else {
                 return string.Empty;
             }

@@ -14,11 +14,11 @@ namespace ETModel
     public static class PlayerPrefsHelper
 	{
 		/// <summary>
-		/// Null or empty args, or a missing key, leave the stored value untouched. TrimEnd also
-		/// drops trailing empty items.
+		/// Null args or a missing key leave the stored value untouched; empty args store an empty
+		/// list. TrimEnd also drops trailing empty items.
 		/// </summary>
 		public static void SaveStringArrayToPlayerPrefs (string key, params string[] args){
-			if (args == null || args.Length == 0 || string.IsNullOrEmpty(key))
+			if (args == null || string.IsNullOrEmpty(key))
 				return;
 			
 			StringBuilder sb = new StringBuilder ();

@@ -20,8 +20,8 @@ namespace ETModel
 
         /// <summary>
         /// Icons that fit inside the limit keep their native size. Larger ones scale down by the
-        /// ratio of their longer side, keeping the aspect ratio. For example, 300x150 with a
-        /// 150x150 limit gives rate 2 and a size of 150x75.
+        /// larger of the two side-to-limit ratios, keeping the aspect ratio. For example, 300x150
+        /// with a 150x150 limit gives rate 2 and a size of 150x75.
         /// </summary>
         public void AdjustWithLimitParam(Vector2 limitVe)
         {
@@ -40,7 +40,7 @@ namespace ETModel
             }
 
             float rate = w / limitVe.x;
-            if (w < h)
+            if (rate < h / limitVe.y)
             {
                 rate = h / limitVe.y;
             }

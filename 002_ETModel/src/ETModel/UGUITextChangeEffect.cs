@@ -44,7 +44,7 @@ namespace ETModel
             if (!mChangeStart)
             {
                 addValue = Time.deltaTime / ChangeTime;
-                Debug.LogError("addValue = " + addValue+"  Time.deltaTime =  "+Time.deltaTime);
+                Debug.Log("addValue = " + addValue+"  Time.deltaTime =  "+Time.deltaTime);
                 mRunner.Run(OnSmoothChange(), null);
             }
         }

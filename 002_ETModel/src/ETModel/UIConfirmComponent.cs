@@ -57,8 +57,9 @@ namespace ETModel
             mFlexibleLeftBtn = rc.Get<GameObject>("Button_Left").GetComponent<FlexibleUIButton>();
             mFlexibleRightBtn = rc.Get<GameObject>("Button_Right").GetComponent<FlexibleUIButton>();
 
-            // Hides the panel first, then runs the left handler once and clears it, so a second
-            // click before the next SetView does nothing.
+            // Hides the panel first, then clears the left handler and runs it once, so a second
+            // click before the next SetView does nothing, and a handler that shows this dialog
+            // again keeps the new one.
             ActionHelper.Add(mLeftBtn.onClick, () => { 
                 CommonManager.ButtonBuryingClickAccount(BuryingID.EM_ModuleId.TIP,BuryingID.EM_ViewId.CONFIRMVIEW,
                     BuryingID.EM_ButtonId.CONFIRMVIEW_click_left); 
@@ -66,17 +67,19 @@ namespace ETModel
                 {
                     if (mOnLeftAction != null)
                     {
-                        mOnLeftAction();
+                        Action leftAction = mOnLeftAction;
                         mOnLeftAction = null;
+                        leftAction();
                     }
                 });
             });
 
             // The right handler is not cleared after it runs. With auto-close off, every click
-            // invokes it again.
+            // invokes it again. A right click ends the timeout, which would choose left.
             ActionHelper.Add(mRightBtn.onClick, () =>
             {
                 Log.Info($"ConfirmView|ClickBtnRight| mOnRightAction == null ? {mOnRightAction == null}");
+                HelperTimer.Kill(mTimer);
                 CommonManager.ButtonBuryingClickAccount(BuryingID.EM_ModuleId.TIP,BuryingID.EM_ViewId.CONFIRMVIEW,
                    BuryingID.EM_ButtonId.CONFIRMVIEW_click_right);
                 if (mAutoClose)

@@ -75,9 +75,9 @@ namespace ETModel
             if (num < 100000000)
             {
                 // Divides by 100, truncates to an int and divides by 100 again to keep two
-                // decimals of 万, so 123456 gives 12.34万. The float math can drift in the last
-                // digit for large values.
-                string str = ((int)(num / 100.0f) / 100.0f).ToString();
+                // decimals of 万, so 123456 gives 12.34万. The math is in double, so a count just
+                // under 100,000,000 is not rounded up to 10000万.
+                string str = ((int)(num / 100.0) / 100.0).ToString();
                 // This keeps the 万 text to at most six characters, so 99999999 gives "9999.9" and
                 // not "9999.99".
                 if (str.Length > 6)
@@ -88,7 +88,7 @@ namespace ETModel
             }
 
             // 250000000 / 1000000 is 250, truncated and divided by 100 to give 2.5亿.
-            return ((int)(num / 1000000.0f) / 100.0f).ToString() + "亿";
+            return ((int)(num / 1000000.0) / 100.0).ToString() + "亿";
         }
 
         /// <summary>
@@ -98,8 +98,11 @@ namespace ETModel
         /// <returns></returns>
         public static string MD5Encrypt(string strText)
         {
-            var md5 = System.Security.Cryptography.MD5.Create();
-            byte[] bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(strText));
+            byte[] bytes;
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(strText));
+            }
             StringBuilder builder = new StringBuilder();
             for (int i = 0; i < bytes.Length; i++)
             {
@@ -180,7 +183,7 @@ namespace ETModel
                     {
                         // When the JSON gives no IP, this falls back to scanning the raw text for
                         // a dotted IPv4 pattern. Address and city code stay at their defaults.
-                        System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(strWebData, @"\d{2,3}\.\d{1,3}\.\d{1,3}\.\d{1,3}");
+                        System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(strWebData, @"\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{1,3}");
                         if (!string.IsNullOrEmpty(m.Value))
                         {
                             ip = m.Value;
