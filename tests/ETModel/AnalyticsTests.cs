@@ -59,7 +59,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E1_StartHandsOverTheLogPreparesTheLaunchAndConnectsToTheConfiguredCollector()
+        public void StartHandsOverTheLogPreparesTheLaunchAndConnectsToTheConfiguredCollector()
         {
             PlayerPrefs.SetString(HelperPlatform.IpCacheKey, "{\"ip\":\"1.2.3.4\",\"addr\":\"深圳\",\"cityCode\":\"440300\"}");
             List<string> log = new List<string>();
@@ -88,24 +88,24 @@ namespace Tests.ETModel
 
             // Later records carry the public IP read at Start.
             int before = socket.Collector.Records.Count;
-            BRDataManager.Instance.OnCommonCustomEvent("e1_after_start");
-            Assert.Equal("1.2.3.4", Arrived(before, "e1_after_start").Single().Ip);
+            BRDataManager.Instance.OnCommonCustomEvent("after_start");
+            Assert.Equal("1.2.3.4", Arrived(before, "after_start").Single().Ip);
         }
 
         [Fact]
-        public void E12_EachCallArrivesAsARecordSentOffTheCallersThread()
+        public void EachCallArrivesAsARecordSentOffTheCallersThread()
         {
             BRDataManager br = new BRDataManager();
             int before = socket.Collector.Records.Count;
-            string[] ids = { "e12_common", "e12_custom", "custom_event", "e12_named", "load_lua_success" };
+            string[] ids = { "record_common", "record_custom", "custom_event", "record_named", "load_lua_success" };
             // SocketManager sends under lock(itself). Holding it here keeps every record back,
             // which a send on this thread would not (the lock is re-entrant).
             lock (SocketManager.Instance)
             {
-                br.OnCommonCustomEvent("e12_common");
-                br.OnCustomEvent("e12_custom", new Dictionary<string, string> { { "k", "v" } });
+                br.OnCommonCustomEvent("record_common");
+                br.OnCustomEvent("record_custom", new Dictionary<string, string> { { "k", "v" } });
                 br.AddCustomEvent("ydf", "room", "mode", "props", "style", "1", "2", "3", "4", "5", "quit", "6", "7", "buff", "yes", "op", "open");
-                br.AddCustomEvent("e12_named", "cost", "1.50", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
+                br.AddCustomEvent("record_named", "cost", "1.50", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
                 br.LoadLuaSuccess();
                 Thread.Sleep(300);
                 Assert.Empty(socket.Collector.Records.Skip(before).Where(r => ids.Contains(r.EventId)));

@@ -73,7 +73,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E8_ConfirmEvents_ShowTheirDialogs()
+        public void ConfirmEvents_ShowTheirDialogs()
         {
             StartOffline();
             Player.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -205,7 +205,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E7_FirstLaunch_FailedDownloadShowsItsOwnDialog_RetryRecovers()
+        public void FirstLaunch_FailedDownloadShowsItsOwnDialog_RetryRecovers()
         {
             string code = Path.Combine(Host.Root, "cdn/android/official/100/code/code.lua");
             File.Move(code, code + ".away");
@@ -223,7 +223,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E2_NoNetworkAtStart_ConnectRetriesOnceOnline()
+        public void NoNetworkAtStart_ConnectRetriesOnceOnline()
         {
             StartOffline();
             Assert.Equal("当前没有网络连接，请连接网络后重试。", Content());
@@ -243,7 +243,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E7_DownloadFailures_ShowTheirDialogByCode()
+        public void DownloadFailures_ShowTheirDialogByCode()
         {
             StartOffline();
             Player.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -320,7 +320,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E5_ForcedUpdate_UpdateDownloadsPackage_QuitDeletesIt()
+        public void ForcedUpdate_UpdateDownloadsPackage_QuitDeletesIt()
         {
             RemoteVersion(101);
             Start();
@@ -346,7 +346,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E6_OptionalUpdate_ContinueResumes_DontRemindSkipsNextTime()
+        public void OptionalUpdate_ContinueResumes_DontRemindSkipsNextTime()
         {
             RemoteVersion(100);
             Start();

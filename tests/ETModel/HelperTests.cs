@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.ETModel
 {
 	/// <summary>
-	/// The small helpers and widgets (job E14), each used as its script or caller uses it over the
+	/// The small helpers and widgets, each used as its script or caller uses it over the
 	/// Unity stand-in: frames run by Player.Frame, keys pressed through Player.PressKey.
 	/// </summary>
 	public sealed class HelperTests : IDisposable

@@ -13,8 +13,8 @@ using Xunit;
 namespace Tests.ETModel
 {
 	/// <summary>
-	/// Pause and the editor commands (jobs E13, E15). Quit closes the process's socket for good, so
-	/// it is shown through the UnityHost example, which quits at its end (UpdateFlowTests' E1 run).
+	/// Pause and the editor commands. Quit closes the process's socket for good, so
+	/// it is shown through the UnityHost example, which quits at its end (UpdateFlowTests' example run).
 	/// </summary>
 	public sealed class LifecycleTests : IDisposable
 	{
@@ -57,7 +57,7 @@ namespace Tests.ETModel
 		}
 
 		[Fact]
-		public void E13_PauseHoldsTimersAndClearsTheMessagesForLua()
+		public void PauseHoldsTimersAndClearsTheMessagesForLua()
 		{
 			Init init = StartInit();
 			Assert.True(Host.RunUntil(() => Lunity.GameController.Instance != null));
@@ -84,7 +84,7 @@ namespace Tests.ETModel
 		}
 
 		[Fact]
-		public void E15_EditorCommands()
+		public void EditorCommands()
 		{
 			Init init = StartInit();
 			System.Collections.Generic.List<string> logged = new System.Collections.Generic.List<string>();

@@ -49,7 +49,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E11_LuaManagerRunsTheEntryThatCodeJsonNames()
+        public void LuaManagerRunsTheEntryThatCodeJsonNames()
         {
             Directory.CreateDirectory(PathHelper.AppResPersistentPath);
             File.WriteAllText(Path.Combine(PathHelper.AppResPersistentPath, "entry_test.lua"), "ETModel.BRDataManager.New():OnCommonCustomEvent('lua_entry_test')");

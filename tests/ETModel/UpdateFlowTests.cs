@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.ETModel
 {
     /// <summary>
-    /// Start-up and the update flow (E1, E3, E4, E9, E10) over the Unity, CDN and collector
+    /// Start-up and the update flow over the Unity, CDN and collector
     /// stand-ins, with the sample CDN of examples/UnityHost.
     /// </summary>
     public sealed class UpdateFlowTests
@@ -62,9 +62,9 @@ namespace Tests.ETModel
             Assert.True(Reported("start_load_lua"));
         }
 
-        /// <summary>The example's run also shows quit (E13): it quits once the Lua entry ran.</summary>
+        /// <summary>The example's run also shows quit: it quits once the Lua entry ran.</summary>
         [Fact]
-        public void E1_StartUpRunsTheFlowToTheLuaEntry_E13_QuitRecordsAndClosesTheSocket()
+        public void StartUpRunsTheFlowToTheLuaEntry_QuitRecordsAndClosesTheSocket()
         {
             int exitCode;
             string output = TestLog.RunExample("UnityHost.exe", out exitCode);
@@ -88,7 +88,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E3_UpdateDownloadsChangedFilesOnlyThenLoadsLua()
+        public void UpdateDownloadsChangedFilesOnlyThenLoadsLua()
         {
             ClearAnalytics();
             using (Host host = new Host())
@@ -135,7 +135,7 @@ namespace Tests.ETModel
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void E4_FirstLaunchOrNewAppUnpacksTheZipThenUpdates(bool newApp)
+        public void FirstLaunchOrNewAppUnpacksTheZipThenUpdates(bool newApp)
         {
             ClearAnalytics();
             using (Host host = new Host())
@@ -198,7 +198,7 @@ namespace Tests.ETModel
         /// cannot be copied (a file stands where it goes) fails CopyDir as a top-level file does.
         /// </summary>
         [Fact]
-        public async Task E4_StreamAssetStepReportsSuccess_CopyDirFailsOnASubfolderFile()
+        public async Task StreamAssetStepReportsSuccess_CopyDirFailsOnASubfolderFile()
         {
             using (Host host = new Host())
             {
@@ -218,7 +218,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E9_CodeFileIsDownloadedOnlyWhenItsMd5Differs()
+        public void CodeFileIsDownloadedOnlyWhenItsMd5Differs()
         {
             using (Host host = new Host())
             {
@@ -255,7 +255,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E10_HotFixModeAndLocalVersionFile()
+        public void HotFixModeAndLocalVersionFile()
         {
             using (Host host = new Host())
             {
@@ -303,7 +303,7 @@ namespace Tests.ETModel
         }
 
         [Fact]
-        public void E10_ShownVersionAndDownloadPrefix()
+        public void ShownVersionAndDownloadPrefix()
         {
             using (Host host = new Host())
             {
