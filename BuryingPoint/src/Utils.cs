@@ -412,8 +412,7 @@ namespace BuryingPoint
             // throws from uint.Parse.
             if (ip.Length < 4) return 0;
             // A part above 255 is not checked and spills into the neighbouring byte.
-            uint retIp = (uint.Parse(ip[0]) << 24) | (uint.Parse(ip[1]) << 16) | (uint.Parse(ip[2]) << 8) | uint.Parse(ip[3]);
-            return retIp;
+            return (uint.Parse(ip[0]) << 24) | (uint.Parse(ip[1]) << 16) | (uint.Parse(ip[2]) << 8) | uint.Parse(ip[3]);
         }
 
         public static bool AllOk(bool[] ary)
@@ -508,8 +507,8 @@ namespace BuryingPoint
             // Only byte, short and int underlying types are sized; any other enum gives 0.
             if (tType.IsSubclassOf(typeof(System.Enum)))
             {
-                string bytesC = System.Enum.GetUnderlyingType(tType).ToString();
-                switch (bytesC)
+                string underlyingType = System.Enum.GetUnderlyingType(tType).ToString();
+                switch (underlyingType)
                 {
                     case "System.Byte":
                         ret = 1;
@@ -550,7 +549,7 @@ namespace BuryingPoint
                 int size = CalculateEnumSize(_Type);
                 byte[] bytes= new byte[size];
 
-                // Converted, not unboxed, so enums backed by byte or short work as well as int.
+                // Converted so enums backed by byte, short or int all work.
                 int value = Convert.ToInt32(obj);
 
                 for (int i = 0; i < size; ++i)

@@ -154,9 +154,9 @@ namespace BuryingPoint.Network
             // make both threads use the later target.
             will_connect_ip = ip;
             will_connect_port = port;
-            Thread currentThread = new Thread(Connect_Main);
-            Common.Log.Info(">>Connect new thread[{0}]", currentThread.ManagedThreadId);
-            currentThread.Start();
+            Thread connectThread = new Thread(Connect_Main);
+            Common.Log.Info(">>Connect new thread[{0}]", connectThread.ManagedThreadId);
+            connectThread.Start();
 
             return true;
         }
@@ -318,7 +318,7 @@ namespace BuryingPoint.Network
             // mainId uses the top six bits of byte 2, so values above 63 lose their high bits; the
             // low two bits are the notice and multiple flags. Example: mainId 6 gives 0x18.
             data[2] = (byte)((mainId << 2) & 0x00fc);
-            data[3] = (byte)subId;
+            data[3] = subId;
             if (encryptMsg)
             {
                 // The top bit of byte 1 marks a masked body, so the length field holds at most 15
@@ -389,7 +389,7 @@ namespace BuryingPoint.Network
             data[0] = (byte)(size & 0x00ff);
             data[1] = (byte)((size & 0xff00) >> 8);
             data[2] = (byte)((mainId << 2) & 0x00fc);
-            data[3] = (byte)subId;
+            data[3] = subId;
             if (encryptMsg)
             {
                 data[1] |= 0x80;
