@@ -66,8 +66,8 @@ namespace ETModel
             
 			Log.SetDebugLevel(Log.EM_DebugLevel.Debug);
 			// desAction reports unpack progress as (current, total, info) and may be invoked off
-			// the main thread; pl marshals it back.
-			desAction = pl;
+			// the main thread; OnDecompressProgress marshals it back.
+			desAction = OnDecompressProgress;
 			Singleton<VersionManager>.Instance.RefreshShowVersion();
 			UserInfo.SDKLocationJsonStr = HelperPlatform.GetLocationCache();
 			Log.Info($"Init Start:{ChannelSortUtil.ChannelId},{ChannelSortUtil.ChannelName},{UserInfo.DeviceBrandModel},{UserInfo.DeviceSysVer},{UserInfo.IpCityCode},{HelperPlatform.GetLocationCache()}");
@@ -127,13 +127,13 @@ namespace ETModel
                     Game.Scene.AddComponent<ResourcesComponent>();
                 }
                 HelperPlatform.HideSplash();
-                // With no network the flow stops here; pmcb retries the download when the user
+                // With no network the flow stops here; OnConnectClick retries the download when the user
                 // presses the connect button, and the other button quits.
                 if (Application.internetReachability == NetworkReachability.NotReachable)
                 {
                     string tipsTxt = HelperConfig.Get("network_no_tip");
                     string btnTxt = HelperConfig.Get("btn_connnect");
-                    DialogMgr.ShowConfirmViewTwoBtn(tipsTxt, pmcb, HelperPlatform.ApplicationQuit, "", "", btnTxt, false, false);
+                    DialogMgr.ShowConfirmViewTwoBtn(tipsTxt, OnConnectClick, HelperPlatform.ApplicationQuit, "", "", btnTxt, false, false);
                     return;
                 }
 
@@ -451,7 +451,7 @@ namespace ETModel
 		}
 
 		[ContextMenu("webimage")]
-		void test()
+		void webimage()
 		{
 			HelperWebImage.Set(gameObject, "http://images.example/avatar/132");
 		}
@@ -486,7 +486,7 @@ namespace ETModel
 		/// May be called from a worker thread, so all UI work is queued to the main thread. A total
 		/// of zero yields NaN or infinity for per.
 		/// </summary>
-		void pl(long cur, long total, string info)
+		void OnDecompressProgress(long cur, long total, string info)
 		{
 			Singleton<AsyncModel>.Instance.SubmitTaskToMainThread(() =>
 			{
@@ -503,7 +503,7 @@ namespace ETModel
 		/// <summary>
 		/// Retries only once connectivity is back; otherwise the dialog stays open.
 		/// </summary>
-		void pmcb()
+		void OnConnectClick()
 		{
 			if (Application.internetReachability != NetworkReachability.NotReachable)
 			{
