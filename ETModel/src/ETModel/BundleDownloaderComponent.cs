@@ -388,7 +388,7 @@ namespace ETModel
                 {
                     FileVersionInfo remoteFileInfo = enumerator.Current;
                     string bundleMD5 = BundleHelper.GetBundleMD5(appHotFixResPath, remoteFileInfo.File);
-                    if (!(remoteFileInfo.MD5.ConvertToLower() == bundleMD5.ConvertToLower()))
+                    if (remoteFileInfo.MD5.ConvertToLower() != bundleMD5.ConvertToLower())
                     {
                        Log.Debug("CheckCommonAB:" + appHotFixResPath + "_" + remoteFileInfo.File + ":" + bundleMD5+ ",ftp:" + remoteFileInfo.MD5);
                         this.bundles.Enqueue(remoteFileInfo);
@@ -401,9 +401,9 @@ namespace ETModel
         public void CheckOneLuaGameAB(GameInfo remote, GameInfo cache)
         {
             Log.Error("CheckOneLuaGameAB ================== " + remote.EngName);
-            string gubndlePath = PathManager.GetAssetBundlePathForGame(remote.EngName);
+            string bundlePath = PathManager.GetAssetBundlePathForGame(remote.EngName);
             bool needDownLoad = false;
-            if (File.Exists(gubndlePath))
+            if (File.Exists(bundlePath))
             {
                 //本地存在ab包，缓存有记录，比较版本
                 if (cache != null)
@@ -457,14 +457,13 @@ namespace ETModel
             }
             foreach (string fileName in this.downloadedBundles)
             {
-                long bundleSize = this.bundleSize[fileName];
-                alreadyDownloadBytes += bundleSize;
+                alreadyDownloadBytes += this.bundleSize[fileName];
             }
             if (this.webRequest != null && this.webRequest.Request != null)
             {
                 Log.Info(string.Format("GetProgress|downloadedBundle:{0},webRequest.Request.downloadedBytes:{1}",
                     alreadyDownloadBytes, (long)this.webRequest.Request.downloadedBytes));
-                alreadyDownloadBytes += (long)((ulong)this.webRequest.Request.downloadedBytes);
+                alreadyDownloadBytes += (long)this.webRequest.Request.downloadedBytes;
             }
 
             return (int)((float)alreadyDownloadBytes * 100f / TotalSize);
@@ -480,12 +479,11 @@ namespace ETModel
             long num = 0L;
             foreach (string fileName in this.downloadedBundles)
             {
-                long bundleSize = this.bundleSize[fileName];
-                num += bundleSize;
+                num += this.bundleSize[fileName];
             }
             if (this.webRequest != null && this.webRequest.Request != null)
             {
-                num += (long)((ulong)this.webRequest.Request.downloadedBytes);
+                num += (long)this.webRequest.Request.downloadedBytes;
             }
             return (int)((float)num * 100f / (float)this.TotalSize);
             }
@@ -502,13 +500,12 @@ namespace ETModel
             {
                 foreach (string fileName in this.downloadedBundles)
                 {
-                    long bundleSize = this.bundleSize[fileName];
-                    num += bundleSize;
+                    num += this.bundleSize[fileName];
                 }
             }
             if (this.webRequest != null && this.webRequest.Request != null)
             {
-                num += (long)((ulong)this.webRequest.Request.downloadedBytes);
+                num += (long)this.webRequest.Request.downloadedBytes;
             }
 
             return (int)((float)num * 100f / (float)this.TotalSize);
@@ -717,31 +714,29 @@ namespace ETModel
 
             if (!CommonManager.CheckNetWork(211002)) return false;
 
-            string str = "";
+            string url = "";
             WebRequestResponse webRequestResponse = default(WebRequestResponse);
             webRequestResponse.code = -100L;
-            WebRequestResponse webRequestResponse2 = webRequestResponse;
             try
             {
-                str = VersionManager.Instance.RemoteVersionInfo.Url;
+                url = VersionManager.Instance.RemoteVersionInfo.Url;
                 FileVersionInfo fileVersionInfo = new FileVersionInfo
                 {
-                    Url = str
+                    Url = url
                 };
                 fileVersionInfo.IsZip = false;
                 fileVersionInfo.File = apkName;
                 fileVersionInfo.Size = VersionManager.Instance.RemoteVersionInfo.AppSize;
                 fileVersionInfo.MD5 = "";
                 fileVersionInfo.ToPath = dir;
-                FileVersionInfo fileVersionInfo2 = fileVersionInfo;
-                this.TotalSize += fileVersionInfo2.Size;
-                this.bundleSize.Add(fileVersionInfo2.File, fileVersionInfo2.Size);
-                this.DownloadingBundleInfo = fileVersionInfo2;
+                this.TotalSize += fileVersionInfo.Size;
+                this.bundleSize.Add(fileVersionInfo.File, fileVersionInfo.Size);
+                this.DownloadingBundleInfo = fileVersionInfo;
                 using (this.webRequest = ComponentFactory.Create<UnityWebRequestAsync>())
                 {
                     Log.Info("DownloadAppAsync DownloadAsync start");
-                    webRequestResponse = (webRequestResponse2 = await this.webRequest.DownloadAsync(this.DownloadingBundleInfo.Url));
-                    if (webRequestResponse2.success)
+                    webRequestResponse = await this.webRequest.DownloadAsync(this.DownloadingBundleInfo.Url);
+                    if (webRequestResponse.success)
                     {
                         byte[] array = this.webRequest.Request.downloadHandler.data;
                         string toPath = this.DownloadingBundleInfo.ToPath;
@@ -767,21 +762,21 @@ namespace ETModel
                     this.webRequest?.Dispose();
                     this.DownloadingBundleInfo = null;
                     this.webRequest = null;
-                    CommonManager.HttpDownloadError(webRequestResponse2, 211002);
+                    CommonManager.HttpDownloadError(webRequestResponse, 211002);
                     return false;
                 }
             }
             catch (Exception e)
             {
                 Log.Exp("DownloadAppAsync exp:", e);
-                webRequestResponse2.success = false;
-                webRequestResponse2.error = e.Message;
+                webRequestResponse.success = false;
+                webRequestResponse.error = e.Message;
             }
 
             this.DownloadingBundleInfo = null;
             this.webRequest?.Dispose();
             this.webRequest = null;
-            CommonManager.HttpDownloadError(webRequestResponse2, 211002);
+            CommonManager.HttpDownloadError(webRequestResponse, 211002);
             return false;
         }
 

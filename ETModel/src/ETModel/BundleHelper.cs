@@ -288,7 +288,7 @@ namespace ETModel
                             // other channel downloads directly on any network.
                             long totalSize = downloadCmp.GetTotalSize();
                             Log.Info(totalSize.ToString());
-                            EM_NET_TYPE type = (EM_NET_TYPE)HelperPlatform.getNetWork();
+                            EM_NET_TYPE type = HelperPlatform.getNetWork();
                             long num = HelperConfig.Load("InfoConfig").GetLong("hotfix_download_flow_limit");
                             Log.Info("  net =" + type + "  num=" + num + " totalSize=" + totalSize);
                             // The comparison is strictly greater and only applies off Wi-Fi. With
@@ -302,8 +302,8 @@ namespace ETModel
                                 // caller. Declining quits the app.
                                 DialogMgr.ShowConfirmViewTwoBtn(HelperConfig.Get("hotfix_download_tip_wlan"), async () =>
                                 {
-                                    var b = await Download(downloadCmp);
-                                    if (b)
+                                    var success = await Download(downloadCmp);
+                                    if (success)
                                     {
                                         Init.Instance.DownloadSuccess(); 
                                     }
@@ -509,24 +509,24 @@ namespace ETModel
             {
                 try
                 {
-                    CodeDownloaderComponent bundleDownloaderComponent = Game.Scene.GetComponent<CodeDownloaderComponent>() ?? Game.Scene.AddComponent<CodeDownloaderComponent>();
-                    WebRequestResponse response = await bundleDownloaderComponent.DownloadCodeJsonAsync();
+                    CodeDownloaderComponent codeDownloaderComponent = Game.Scene.GetComponent<CodeDownloaderComponent>() ?? Game.Scene.AddComponent<CodeDownloaderComponent>();
+                    WebRequestResponse response = await codeDownloaderComponent.DownloadCodeJsonAsync();
                     // A failed code-json request is treated the same as "code needs downloading",
                     // so the full code download still runs.
-                    if (!response.success || bundleDownloaderComponent.CheckNeedDownloadCode())
+                    if (!response.success || codeDownloaderComponent.CheckNeedDownloadCode())
                     {
                         Game.EventSystem.Run("DownloadingBegin");
-                        WebRequestResponse downloadCodeResponse = await bundleDownloaderComponent.DownloadAsync();
+                        WebRequestResponse downloadCodeResponse = await codeDownloaderComponent.DownloadAsync();
                         // The component is disposed on both non-exception paths, so the next call
                         // starts with a fresh one.
-                        bundleDownloaderComponent.Dispose();
+                        codeDownloaderComponent.Dispose();
                         Game.EventSystem.Run("DownloadingFinish");
                         Log.Error("needDownload DownloadCodeBundleAsync finish dispose");
                         return downloadCodeResponse.success;
                     }
                     else
                     {
-                        bundleDownloaderComponent.Dispose();
+                        codeDownloaderComponent.Dispose();
                         Log.Error("DownloadCodeJsonAsync finish dispose");
                         return true;
                     }
