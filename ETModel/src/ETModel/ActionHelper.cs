@@ -35,43 +35,43 @@ namespace ETModel
         /// <summary>
         /// 添加监听
         /// </summary>
-        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="inputFieldSubmitEvent"></param>
         /// <param name="action"></param>
-        public static void Add(this InputField.SubmitEvent inputFieldValueChangedEvent, System.Action<string> action)
+        public static void Add(this InputField.SubmitEvent inputFieldSubmitEvent, System.Action<string> action)
         {
             // The handler receives the field's text when the event fires.
-            inputFieldValueChangedEvent.AddListener(action.Invoke);
+            inputFieldSubmitEvent.AddListener(action.Invoke);
         }
 
         /// <summary>
         /// 移除监听
         /// </summary>
-        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="inputFieldSubmitEvent"></param>
         /// <param name="action"></param>
-        public static void Remove(this InputField.SubmitEvent inputFieldValueChangedEvent, System.Action<string> action)
+        public static void Remove(this InputField.SubmitEvent inputFieldSubmitEvent, System.Action<string> action)
         {
-            inputFieldValueChangedEvent.RemoveListener(action.Invoke);
+            inputFieldSubmitEvent.RemoveListener(action.Invoke);
         }
 
         /// <summary>
         /// 添加监听
         /// </summary>
-        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="toggleEvent"></param>
         /// <param name="action"></param>
-        public static void Add(this Toggle.ToggleEvent buttonClickedEvent, System.Action<bool> action)
+        public static void Add(this Toggle.ToggleEvent toggleEvent, System.Action<bool> action)
         {
             // The handler receives the toggle's new on or off state.
-            buttonClickedEvent.AddListener(action.Invoke);
+            toggleEvent.AddListener(action.Invoke);
         }
 
         /// <summary>
         /// 移除监听
         /// </summary>
-        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="toggleEvent"></param>
         /// <param name="action"></param>
-        public static void Remove(this Toggle.ToggleEvent buttonClickedEvent, System.Action<bool> action)
+        public static void Remove(this Toggle.ToggleEvent toggleEvent, System.Action<bool> action)
         {
-            buttonClickedEvent.RemoveListener(action.Invoke);
+            toggleEvent.RemoveListener(action.Invoke);
         }
 
         /// <summary>
@@ -79,10 +79,10 @@ namespace ETModel
         /// </summary>
         /// <param name="inputFieldValueChangedEvent"></param>
         /// <param name="action"></param>
-        public static void Add(this InputField.OnChangeEvent buttonClickedEvent, System.Action<string> action)
+        public static void Add(this InputField.OnChangeEvent inputFieldValueChangedEvent, System.Action<string> action)
         {
             // The handler receives the field's text after each change.
-            buttonClickedEvent.AddListener(delegate (string arg)
+            inputFieldValueChangedEvent.AddListener(delegate (string arg)
             {
                 action.Invoke(arg);
             });
@@ -91,7 +91,7 @@ namespace ETModel
         /// <summary>
         /// 添加监听
         /// </summary>
-        /// <param name="inputFieldValueChangedEvent"></param>
+        /// <param name="dropDownEvent"></param>
         /// <param name="action"></param>
         public static void Add(this Dropdown.DropdownEvent dropDownEvent, System.Action<int> action)
         {

@@ -135,19 +135,19 @@ namespace ETModel
 
 			for (int i = 0; i < m_CurrentActions.Count; i++)
 			{
-				QueueItem action = m_CurrentActions[i];
+				QueueItem item = m_CurrentActions[i];
 	
 				// The action's own type picks the call, so an Action<object> may take a null para.
 				// A throwing callback is logged and the rest of the batch still runs.
 				try
 				{
-					if (action.action is Action<object>)
+					if (item.action is Action<object>)
 					{
-						((Action<object>)(action.action))(action.para);
+						((Action<object>)(item.action))(item.para);
 					}
 					else
 					{
-						((Action)(action.action))();
+						((Action)(item.action))();
 					}
 				}
 				catch (Exception e)

@@ -346,7 +346,7 @@ namespace ETModel
                     {
                         string leftBtnDes = HelperConfig.Get("btn_play_rightnow");
                         string rightBtnDes = HelperConfig.Get("btn_update_rightnow");
-                        string title = HelperConfig.Get("title_updateTip");; 
+                        string title = HelperConfig.Get("title_updateTip"); 
                         string content = ""; 
                         bool leftAlign = false;
                         
@@ -373,7 +373,7 @@ namespace ETModel
         {
             TalkingDataManager.Instance.OnCommonCustomEvent("force_update_view");
             BRDataManager.Instance.OnCommonCustomEvent("force_update_view");
-            Action handle1 = () =>
+            Action onUpdate = () =>
             {
                 TalkingDataManager.Instance.OnCustomEvent(
                     "force_update_click_ok",
@@ -385,7 +385,7 @@ namespace ETModel
                 AppDownloadHelper.UpdateApp(VersionManager.Instance.RemoteVersionInfo.AppVersion);
             };
             
-            Action handle2 = () =>
+            Action onQuit = () =>
             {
                 TalkingDataManager.Instance.OnCustomEvent(
                     "force_update_click_no",
@@ -407,7 +407,7 @@ namespace ETModel
                 HelperPlatform.ApplicationQuit();
             };
             
-            DialogMgr.ShowConfirmViewTwoBtn(content, handle1, handle2, title, leftBtnDes, rightBtnDes, true, true, leftAlign ? TextAnchor.MiddleLeft : TextAnchor.MiddleCenter);
+            DialogMgr.ShowConfirmViewTwoBtn(content, onUpdate, onQuit, title, leftBtnDes, rightBtnDes, true, true, leftAlign ? TextAnchor.MiddleLeft : TextAnchor.MiddleCenter);
         }
 
         void ShowAlternativeUpdateAppDialog(string content, string title, string leftBtnDes, string rightBtnDes, bool leftAlign)
@@ -419,7 +419,7 @@ namespace ETModel
             int remoteVerison = VersionManager.Instance.RemoteVersionInfo.AppVersion;
             int localVerison = VersionManager.Instance.LocalVersionInfo.AppVersion;
             
-            Action handler = () =>
+            Action onUpdate = () =>
             {
                 // Reads the opt-out at click time so the logged value matches the toggle's state
                 // when the player chose.
@@ -438,7 +438,7 @@ namespace ETModel
                 AppDownloadHelper.UpdateApp(remoteVerison);
             };
                             
-            Action handle2 = () =>
+            Action onContinue = () =>
             {
                 bool showTip = ObscuredPrefs.GetBool("Key.NO_UPDATE_TIP_AGAIN");
                 TalkingDataManager.Instance.OnCustomEvent(
@@ -461,7 +461,7 @@ namespace ETModel
 
             // The component is kept because ListenToggle has to run after SetView, which happens
             // inside this call.
-            UIConfirmComponent uiConfirmComponentCache = DialogMgr.ShowConfirmViewTwoBtn(content, handler, handle2,
+            UIConfirmComponent uiConfirmComponentCache = DialogMgr.ShowConfirmViewTwoBtn(content, onUpdate, onContinue,
                 title, leftBtnDes, rightBtnDes, true, true, leftAlign ? TextAnchor.MiddleLeft : TextAnchor.MiddleCenter);
             
             

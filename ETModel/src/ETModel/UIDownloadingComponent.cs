@@ -166,14 +166,14 @@ namespace ETModel
                     mSpeedIntervalTotalMilliseconds = 0;
                     // Average speed since the start, not the current rate. For example, 5 MiB in
                     // 10 s is 524288 B/s, shown as "512KB/s".
-                    double speedStrTemp = download / span.TotalMilliseconds * 1000;
-                    if (speedStrTemp >= 1024 * 1000)
+                    double bytesPerSecond = download / span.TotalMilliseconds * 1000;
+                    if (bytesPerSecond >= 1024 * 1000)
                     {
-                        speedStr = (speedStrTemp / 1024d / 1024d).ToString("F2") + "M/s";
+                        speedStr = (bytesPerSecond / 1024d / 1024d).ToString("F2") + "M/s";
                     }
                     else
                     {
-                        speedStr = (speedStrTemp / 1024d).ToString("####") + "KB/s";
+                        speedStr = (bytesPerSecond / 1024d).ToString("####") + "KB/s";
                     }
 
                     Log.Debug($"speedStr={speedStr},download={download}, span.TotalMilliseconds={span.TotalMilliseconds},mStarttDownloadDateTime={mStarttDownloadDateTime},DateTime.Now={DateTime.Now}");
