@@ -121,8 +121,7 @@ namespace ETModel
                 string version = HelperPlatform.GetVersionName();
                 string resV = ObscuredPrefs.GetString("Key.RES_VERISON", "0.0.0");
                 // 返回小渠道号
-                string showVersion = string.Format("{0}.{1}.{2}", version, resV, (int)ETModel.ChannelSortUtil.Channel);
-                return showVersion;
+                return string.Format("{0}.{1}.{2}", version, resV, (int)ETModel.ChannelSortUtil.Channel);
             }
         }
 
