@@ -72,7 +72,7 @@ namespace UnityEngine.UI
         }
 
         /// <summary>Items in one row: the grid's column count, otherwise 1.</summary>
-        private int RowCount
+        private int ItemsPerRow
         {
             get
             {
@@ -102,12 +102,12 @@ namespace UnityEngine.UI
                 Destroy(items[i].gameObject);
             }
             items.Clear();
-            int row = RowCount;
+            int perRow = ItemsPerRow;
             if (totalCount >= 0)
             {
                 offset = Math.Min(offset, totalCount);
             }
-            itemTypeStart = itemTypeEnd = Math.Max(0, offset) / row * row;
+            itemTypeStart = itemTypeEnd = Math.Max(0, offset) / perRow * perRow;
             SetAxis(content, 0);
             float viewSize = GetDimension(RectSize(ViewRect));
             float filled = 0;
@@ -130,9 +130,9 @@ namespace UnityEngine.UI
             {
                 return 0;
             }
-            int row = RowCount;
+            int perRow = ItemsPerRow;
             float size = 0;
-            for (int i = 0; i < row; i++)
+            for (int i = 0; i < perRow; i++)
             {
                 itemTypeStart--;
                 RectTransform item = CreateItem(itemTypeStart, beforeInit);
@@ -153,9 +153,9 @@ namespace UnityEngine.UI
             {
                 return 0;
             }
-            int row = RowCount;
+            int perRow = ItemsPerRow;
             float size = 0;
-            for (int i = 0; i < row && (totalCount < 0 || itemTypeEnd < totalCount); i++)
+            for (int i = 0; i < perRow && (totalCount < 0 || itemTypeEnd < totalCount); i++)
             {
                 RectTransform item = CreateItem(itemTypeEnd, beforeInit);
                 items.Add(item);
@@ -186,7 +186,7 @@ namespace UnityEngine.UI
             {
                 return 0;
             }
-            int count = Math.Min(RowCount, items.Count);
+            int count = Math.Min(ItemsPerRow, items.Count);
             float size = GetSize(items[0]);
             for (int i = 0; i < count; i++)
             {
@@ -206,11 +206,11 @@ namespace UnityEngine.UI
             {
                 return 0;
             }
-            int row = RowCount;
-            int count = (itemTypeEnd - itemTypeStart) % row;
+            int perRow = ItemsPerRow;
+            int count = (itemTypeEnd - itemTypeStart) % perRow;
             if (count == 0)
             {
-                count = row;
+                count = perRow;
             }
             count = Math.Min(count, items.Count);
             float size = GetSize(items[items.Count - count]);
@@ -280,8 +280,8 @@ namespace UnityEngine.UI
         private float ContentSize()
         {
             float total = 0;
-            int row = RowCount;
-            for (int i = 0; i < items.Count; i += row)
+            int perRow = ItemsPerRow;
+            for (int i = 0; i < items.Count; i += perRow)
             {
                 total += GetSize(items[i]);
             }
@@ -291,7 +291,7 @@ namespace UnityEngine.UI
         /// <summary>Places each item in its row and column and sizes the content to the rows.</summary>
         private void LayoutItems()
         {
-            int row = RowCount;
+            int perRow = ItemsPerRow;
             Vector2 axis = GetVector(directionSign);
             Vector2 cross = new Vector2(Math.Abs(axis.y), -Math.Abs(axis.x));
             float cell = 0;
@@ -302,10 +302,10 @@ namespace UnityEngine.UI
             float offset = 0;
             for (int i = 0; i < items.Count; i++)
             {
-                int column = i % row;
+                int column = i % perRow;
                 float across = cell * column;
                 items[i].localPosition = new Vector3(axis.x * offset + cross.x * across, axis.y * offset + cross.y * across, 0);
-                if (column == row - 1 || i == items.Count - 1)
+                if (column == perRow - 1 || i == items.Count - 1)
                 {
                     offset += GetSize(items[i - column]);
                 }

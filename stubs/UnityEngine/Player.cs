@@ -67,7 +67,7 @@ namespace UnityEngine
             Engine.Frame(deltaTime);
         }
 
-        /// <summary>Input.GetKeyUp/GetKeyDown(key) are true during the next frame only.</summary>
+        /// <summary>Input.GetKeyUp(key) is true during the next frame only.</summary>
         public static void PressKey(KeyCode key)
         {
             Input.Press(key);

@@ -18,7 +18,6 @@ namespace UnityEngine
         {
         }
 
-
         public int childCount
         {
             get { return m_Children.Count; }
