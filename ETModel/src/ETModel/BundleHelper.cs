@@ -5,8 +5,7 @@ using System.IO;
 using Eldeto.Util;
 using Eldeto;
 using ETModel;
-using EM_NET_TYPE = BuryingPoint.EM_NetType;
-using VersionConfig = ETModel.ResConfig;
+using BuryingPoint;
 
 namespace ETModel
 {
@@ -288,13 +287,13 @@ namespace ETModel
                             // other channel downloads directly on any network.
                             long totalSize = downloadCmp.GetTotalSize();
                             Log.Info(totalSize.ToString());
-                            EM_NET_TYPE type = HelperPlatform.getNetWork();
+                            EM_NetType type = HelperPlatform.getNetWork();
                             long num = HelperConfig.Load("InfoConfig").GetLong("hotfix_download_flow_limit");
                             Log.Info("  net =" + type + "  num=" + num + " totalSize=" + totalSize);
                             // The comparison is strictly greater and only applies off Wi-Fi. With
                             // a limit of 50, a total of 60 on cellular prompts, while exactly 50
                             // downloads without asking.
-                            if (type != EM_NET_TYPE.WIFI && totalSize > num)
+                            if (type != EM_NetType.WIFI && totalSize > num)
                             {
                                 // This branch returns false at once and leaves the decision to the
                                 // dialog. Accepting downloads inside the callback and reports
@@ -454,7 +453,7 @@ namespace ETModel
         /// streamingVersionConfig is not read. The path is always under AppHotfixCommonResPath, and
         /// a missing file returns an empty string without a log.
         /// </summary>
-        public static string GetBundleMD5(VersionConfig streamingVersionConfig, string bundleName)
+        public static string GetBundleMD5(ResConfig streamingVersionConfig, string bundleName)
         {
             string path = Path.Combine(PathHelper.AppHotfixCommonResPath, bundleName);
             if (File.Exists(path))
